@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using PriveLio.Context;
 using PriveLio.Binding;
 using Holoville.HOTween;
 using Holoville.HOTween.Core;

@@ -4,7 +4,7 @@ using PriveLio.Diagnostics;
 using TMPro;
 using Holoville.HOTween;
 using PriveLio;
-using PriveLio.Context;
+using Holoville.HOTween.Plugins;
 
 public class ClearPopupHandler : MonoBehaviour, IPopupWnd
 {

@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections;
 using TMPro;
 using Holoville.HOTween;
+using Holoville.HOTween.Plugins;
 using PriveLio;
 using PriveLio.Diagnostics;
 

@@ -5,7 +5,6 @@ using UnityEngine;
 using Facebook.Unity;
 using BMCommon;
 using PriveLio;
-using PriveLio.Context;
 using PriveLio.Diagnostics;
 using PriveLio.Store;
 

@@ -5,7 +5,6 @@ using UnityEngine;
 using PriveLio;
 using PriveLio.Diagnostics;
 using Data;
-using Data.Level;
 using Holoville.HOTween;
 
 /// <summary>

@@ -1,0 +1,46 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using Xunit;
+
+// xunit runs the in-process tests one at a time: the engine stand-in is one static world.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>Runs the player as a user would: a process fed commands on standard input.</summary>
+public static class Player
+{
+	public static readonly string Root = FindRoot();
+
+	static string FindRoot()
+	{
+		var dir = AppContext.BaseDirectory;
+		while (!File.Exists(Path.Combine(dir, "Game.csproj"))) dir = Path.GetDirectoryName(dir);
+		return dir;
+	}
+
+	public static string NewSave()
+	{
+		var dir = Path.Combine(Path.GetTempPath(), "bubble-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(dir);
+		return dir;
+	}
+
+	/// <summary>The player's output for the commands, one a line; a new save folder unless one is given.</summary>
+	public static string Play(string commands, string save = null, int seed = 1, string workDir = null)
+	{
+		var info = new ProcessStartInfo("dotnet", $"\"{typeof(Program).Assembly.Location}\" --seed {seed} --save \"{save ?? NewSave()}\"")
+		{
+			WorkingDirectory = workDir ?? Root,
+			RedirectStandardInput = true,
+			RedirectStandardOutput = true,
+			UseShellExecute = false,
+		};
+		using var p = Process.Start(info);
+		p.StandardInput.Write(commands.Replace("; ", "\n").Replace(";", "\n") + "\nquit\n");
+		p.StandardInput.Close();
+		string output = p.StandardOutput.ReadToEnd();
+		p.WaitForExit();
+		Assert.DoesNotContain("[exception]", output);
+		return output;
+	}
+}
