@@ -143,35 +143,35 @@ public class BubbleHandler : BMRecycler
         InitBubble();
         StopTail();
 
-        if (bubbleInfo.t == BubbleType.Melee) { SetNormal(); }
-        else if (bubbleInfo.t == BubbleType.Duo) { SetDuo(); }
-        else if (bubbleInfo.t == BubbleType.GhostRed || bubbleInfo.t == BubbleType.GhostBlue) { SetGhost(); }
-        else if (bubbleInfo.t == BubbleType.Morph) { SetMorph(); }
-        else if (bubbleInfo.t == BubbleType.Plus) { SetPlus(); }
-        else if (bubbleInfo.t == BubbleType.Minus) { SetMinus(); }
-        else if (bubbleInfo.t == BubbleType.Paint) { SetPaint(); }
-        else if (bubbleInfo.t == BubbleType.Fire) { SetFire(); }
-        else if (bubbleInfo.t == BubbleType.Beam) { SetBeam(); }
-        else if (bubbleInfo.t == BubbleType.Lightning) { SetLightning(); }
-        else if (bubbleInfo.t == BubbleType.Rainbow) { SetRainbow(); }
-        else if (bubbleInfo.t == BubbleType.Wood) { SetWood(); }
-        else if (bubbleInfo.t == BubbleType.Cloud) { SetCloud(); }
-        else if (bubbleInfo.t == BubbleType.Chain) { SetChain(); }
-        else if (bubbleInfo.t == BubbleType.Spike) { SetSpike(true); }
-        else if (bubbleInfo.t == BubbleType.SpikeEnable) { SetSpike(true); }
-        else if (bubbleInfo.t == BubbleType.SpikeDisable) { SetSpike(false); }
+        if (bubbleInfo.t == (int)BubbleType.Melee) { SetNormal(); }
+        else if (bubbleInfo.t == (int)BubbleType.Duo) { SetDuo(); }
+        else if (bubbleInfo.t == (int)BubbleType.GhostRed || bubbleInfo.t == (int)BubbleType.GhostBlue) { SetGhost(); }
+        else if (bubbleInfo.t == (int)BubbleType.Morph) { SetMorph(); }
+        else if (bubbleInfo.t == (int)BubbleType.Plus) { SetPlus(); }
+        else if (bubbleInfo.t == (int)BubbleType.Minus) { SetMinus(); }
+        else if (bubbleInfo.t == (int)BubbleType.Paint) { SetPaint(); }
+        else if (bubbleInfo.t == (int)BubbleType.Fire) { SetFire(); }
+        else if (bubbleInfo.t == (int)BubbleType.Beam) { SetBeam(); }
+        else if (bubbleInfo.t == (int)BubbleType.Lightning) { SetLightning(); }
+        else if (bubbleInfo.t == (int)BubbleType.Rainbow) { SetRainbow(); }
+        else if (bubbleInfo.t == (int)BubbleType.Wood) { SetWood(); }
+        else if (bubbleInfo.t == (int)BubbleType.Cloud) { SetCloud(); }
+        else if (bubbleInfo.t == (int)BubbleType.Chain) { SetChain(); }
+        else if (bubbleInfo.t == (int)BubbleType.Spike) { SetSpike(true); }
+        else if (bubbleInfo.t == (int)BubbleType.SpikeEnable) { SetSpike(true); }
+        else if (bubbleInfo.t == (int)BubbleType.SpikeDisable) { SetSpike(false); }
         else
         {
             // Fallback for types without their own setter, such as Carrot, Metal and Ice. The type
             // must be a key of _bubbleName.
-            sprite.spriteName = _bubbleName[bubbleInfo.t];
+            sprite.spriteName = _bubbleName[(BubbleType)bubbleInfo.t];
             sprite.gameObject.SetActive(true);
         }
 
         // Scores are read per type on every rebuild, which also undoes the drop-score override set
         // in CoAnimationDrop.
-        matchScore = BubbleScore.matchScore[bubbleInfo.t];
-        dropScore = BubbleScore.dropScore[bubbleInfo.t];
+        matchScore = BubbleScore.matchScore[(BubbleType)bubbleInfo.t];
+        dropScore = BubbleScore.dropScore[(BubbleType)bubbleInfo.t];
         effectTime = 0f;
     }
 
@@ -346,7 +346,7 @@ public class BubbleHandler : BMRecycler
     /// </summary>
     private void SetLightning()
     {
-        sprite.spriteName = _bubbleName[bubbleInfo.t];
+        sprite.spriteName = _bubbleName[(BubbleType)bubbleInfo.t];
         sprite.gameObject.SetActive(true);
         etc = BMPool.GetItem("ReadyShock", transform);
         etc.transform.eulerAngles = new Vector3(0, 0, 0);
@@ -357,7 +357,7 @@ public class BubbleHandler : BMRecycler
 
     private void SetBeam()
     {
-        sprite.spriteName = _bubbleName[bubbleInfo.t];
+        sprite.spriteName = _bubbleName[(BubbleType)bubbleInfo.t];
         sprite.gameObject.SetActive(true);
         animator = BMPool.GetItem("BubbleBeam", transform).GetComponent<Animator>();
         animator.transform.eulerAngles = new Vector3(0, 0, 0);
@@ -372,7 +372,7 @@ public class BubbleHandler : BMRecycler
     /// </summary>
     private void SetRainbow()
     {
-        sprite.spriteName = _bubbleName[bubbleInfo.t];
+        sprite.spriteName = _bubbleName[(BubbleType)bubbleInfo.t];
         sprite.transform.localPosition = Vector3.back * 0.1f;
         sprite.gameObject.SetActive(true);
         etc = BMPool.GetItem("ReadyRainbow", transform);
@@ -383,7 +383,7 @@ public class BubbleHandler : BMRecycler
 
     private void SetFire()
     {
-        sprite.spriteName = _bubbleName[bubbleInfo.t];
+        sprite.spriteName = _bubbleName[(BubbleType)bubbleInfo.t];
         sprite.gameObject.SetActive(true);
         etc = BMPool.GetItem("ReadyBomb", transform);
         etc.transform.eulerAngles = new Vector3(0, 0, 0);
@@ -406,7 +406,7 @@ public class BubbleHandler : BMRecycler
             sprite.spriteName = bubbleGhostName[bubbleInfo.c];
         }
 
-        if (bubbleInfo.t == BubbleType.GhostRed)
+        if (bubbleInfo.t == (int)BubbleType.GhostRed)
         {
             sprite.color = new Color(1f, 1f, 1f, 1f);
         }
@@ -434,7 +434,7 @@ public class BubbleHandler : BMRecycler
         }
 
 
-        sprite.spriteName = _bubbleName[bubbleInfo.t];
+        sprite.spriteName = _bubbleName[(BubbleType)bubbleInfo.t];
         sprite.gameObject.SetActive(true);
     }
 
@@ -451,7 +451,7 @@ public class BubbleHandler : BMRecycler
         }
 
 
-        sprite.spriteName = _bubbleName[bubbleInfo.t];
+        sprite.spriteName = _bubbleName[(BubbleType)bubbleInfo.t];
         sprite.gameObject.SetActive(true);
     }
 
@@ -468,7 +468,7 @@ public class BubbleHandler : BMRecycler
         }
 
 
-        sprite.spriteName = _bubbleName[bubbleInfo.t];
+        sprite.spriteName = _bubbleName[(BubbleType)bubbleInfo.t];
         sprite.gameObject.SetActive(true);
     }
 
@@ -484,7 +484,7 @@ public class BubbleHandler : BMRecycler
             bubbleIn.spriteName = bubbleName[bubbleInfo.c];
         }
 
-        sprite.spriteName = _bubbleName[bubbleInfo.t];
+        sprite.spriteName = _bubbleName[(BubbleType)bubbleInfo.t];
         sprite.gameObject.SetActive(true);
     }
 
@@ -497,7 +497,7 @@ public class BubbleHandler : BMRecycler
     private void SetCloud()
     {
         sprite.gameObject.SetActive(true);
-        sprite.spriteName = _bubbleName[bubbleInfo.t];
+        sprite.spriteName = _bubbleName[(BubbleType)bubbleInfo.t];
         sprite.transform.localPosition = Vector3.back * 0.1f;
         StartCoroutine(CoCloudAnimation());
     }
@@ -505,7 +505,7 @@ public class BubbleHandler : BMRecycler
     private void SetChain()
     {
         sprite.gameObject.SetActive(true);
-        sprite.spriteName = _bubbleName[bubbleInfo.t];
+        sprite.spriteName = _bubbleName[(BubbleType)bubbleInfo.t];
         sprite.transform.localPosition = Vector3.back * 0.1f;
 
         bubbleIn.gameObject.SetActive(true);
@@ -528,7 +528,7 @@ public class BubbleHandler : BMRecycler
     private void SetSpike(bool isActive)
     {
         blackhole = BMPool.GetItem<BlackholeHandler>("BlackHole", transform);
-        blackhole.SetSprite(_bubbleName[bubbleInfo.t], isActive);
+        blackhole.SetSprite(_bubbleName[(BubbleType)bubbleInfo.t], isActive);
         etc = blackhole.gameObject;
         etc.transform.eulerAngles = new Vector3(0, 0, 0);
         etc.transform.localScale = Vector3.one;
@@ -566,13 +566,13 @@ public class BubbleHandler : BMRecycler
         }
         transform.position = transform.position + Vector3.back * 5f;
 
-        if (bubbleInfo.t == BubbleType.Paint)
+        if (bubbleInfo.t == (int)BubbleType.Paint)
         {
             PaintMatchEffectHandler paintMatchEffect = BMPool.GetItem<PaintMatchEffectHandler>("PaintMatchEffect", transform);
             paintMatchEffect.transform.localPosition = Vector3.zero + Vector3.back * 1f;
             paintMatchEffect.StartAnimation();
         }
-        else if (bubbleInfo.t == BubbleType.Minus || bubbleInfo.t == BubbleType.Plus)
+        else if (bubbleInfo.t == (int)BubbleType.Minus || bubbleInfo.t == (int)BubbleType.Plus)
         {
             // Plus/Minus popups go under the board's grandparent and 50 units toward negative z,
             // so the bubble's own removal does not take them with it.
@@ -600,7 +600,7 @@ public class BubbleHandler : BMRecycler
                 burning.transform.localScale = Vector3.one * 0.3f;
                 burning.Play();
             }
-            else if (bubbleInfo.t == BubbleType.Ice)
+            else if (bubbleInfo.t == (int)BubbleType.Ice)
             {
                 AnimationIce();
             }
@@ -836,7 +836,7 @@ public class BubbleHandler : BMRecycler
         HOTween.Complete(gameObject.GetInstanceID().ToString());
         yield return new WaitForSeconds(offsetTime);
 
-        if (bubbleInfo.t == BubbleType.Lightning)
+        if (bubbleInfo.t == (int)BubbleType.Lightning)
         {
             BMSoundHelper.Play("bubble_lightning", false);
             LightningFullHandler lightningFull = BMPool.GetItem<LightningFullHandler>("LightningFull", transform.parent);
@@ -850,7 +850,7 @@ public class BubbleHandler : BMRecycler
 
             yield return new WaitForSeconds(0.3f);
         }
-        else if (bubbleInfo.t == BubbleType.Fire)
+        else if (bubbleInfo.t == (int)BubbleType.Fire)
         {
             BMSoundHelper.Play("bubble_fire", false);
             BurningBigHandler burning = BMPool.GetItem<BurningBigHandler>("BurningBig", transform.parent);
@@ -949,7 +949,7 @@ public class BubbleHandler : BMRecycler
             bubbleScore.transform.position = transform.position + Vector3.back * 50f;
             // Two-colour normal bubbles always drop for 50. This writes the field, so GetDropScore
             // returns 50 until the next DoDataExchange.
-            if (bubbleInfo.t == BubbleType.Melee && bubbleInfo.c > 9)
+            if (bubbleInfo.t == (int)BubbleType.Melee && bubbleInfo.c > 9)
             {
                 dropScore = 50;
             }
@@ -1041,15 +1041,15 @@ public class BubbleHandler : BMRecycler
     {
         yield return new WaitForSeconds(offsetTime);
 
-        if (bubbleInfo.t == BubbleType.SpikeEnable)
+        if (bubbleInfo.t == (int)BubbleType.SpikeEnable)
         {
-            bubbleInfo.t = BubbleType.SpikeDisable;
-            blackhole.SetEffect(_bubbleName[bubbleInfo.t], false);
+            bubbleInfo.t = (int)BubbleType.SpikeDisable;
+            blackhole.SetEffect(_bubbleName[(BubbleType)bubbleInfo.t], false);
         }
-        else if (bubbleInfo.t == BubbleType.SpikeDisable)
+        else if (bubbleInfo.t == (int)BubbleType.SpikeDisable)
         {
-            bubbleInfo.t = BubbleType.SpikeEnable;
-            blackhole.SetEffect(_bubbleName[bubbleInfo.t], true);
+            bubbleInfo.t = (int)BubbleType.SpikeEnable;
+            blackhole.SetEffect(_bubbleName[(BubbleType)bubbleInfo.t], true);
         }
     }
 
@@ -1059,17 +1059,17 @@ public class BubbleHandler : BMRecycler
     /// </summary>
     public IEnumerator CoChangeGhostBubble(float offsetTime)
     {
-        if (bubbleInfo.t == BubbleType.GhostRed)
+        if (bubbleInfo.t == (int)BubbleType.GhostRed)
         {
-            bubbleInfo.t = BubbleType.GhostBlue;
+            bubbleInfo.t = (int)BubbleType.GhostBlue;
             yield return new WaitForSeconds(offsetTime);
 
             sprite.color = new Color(1f, 1f, 1f, 1f);
             HOTween.To(sprite, 0.3f, new TweenParms().Prop("color", new Color(1f, 1f, 1f, 0.47058824f)));
         }
-        else if (bubbleInfo.t == BubbleType.GhostBlue)
+        else if (bubbleInfo.t == (int)BubbleType.GhostBlue)
         {
-            bubbleInfo.t = BubbleType.GhostRed;
+            bubbleInfo.t = (int)BubbleType.GhostRed;
             yield return new WaitForSeconds(offsetTime);
 
             sprite.color = new Color(1f, 1f, 1f, 0.47058824f);

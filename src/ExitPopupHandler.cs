@@ -41,8 +41,6 @@ public class ExitPopupHandler : MonoBehaviour, IPopupWnd
 
     private void OnEscape()
     {
-        // The escape key closes with the boolean false instead of an EXIT_RESULT, so callers must
-        // handle that value too.
-        Scene.ClosePopup("ExitPopup", false);
+        Scene.ClosePopup("ExitPopup", EXIT_RESULT.STAY);
     }
 }

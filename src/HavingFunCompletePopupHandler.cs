@@ -20,8 +20,8 @@ public class HavingFunCompletePopupHandler : MonoBehaviour, IPopupWnd, IHandlerB
 		BMSoundHelper.Play("popup_in");
 
 		// 별점 보여주기 완료.
-		Data.userdata.record.isOpendReview = true;
-		Data.userdata.SaveContext();
+		DataContainer<Data.Root>.Data.userdata.record.isOpendReview = true;
+		DataContainer<Data.Root>.Data.userdata.SaveContext();
 	}
 
 	public void OnLeavePopup()

@@ -137,7 +137,7 @@ public class HolidayPackPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
 		BMSoundHelper.Play("common_button");
 
 		// A pack already bought cannot be bought again.
-		if(Data.userdata.record.isBuyHolidayPack)
+		if(DataContainer<Root>.Data.userdata.record.isBuyHolidayPack)
 			return;
 
 		// Blocks a second tap while a purchase or its animation is in progress.
@@ -159,22 +159,22 @@ public class HolidayPackPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
 				int autoCount = Wallet.GetItemCount(item.rewards[0].itemId);
 
 				// 크리스마스팩 구입했다.
-				userdata.record.isBuyHolidayPack = true;
+				DataContainer<Root>.Data.userdata.record.isBuyHolidayPack = true;
 
 				// First buy
-				if(userdata.record.isFirstBuyIAP)
+				if(DataContainer<Root>.Data.userdata.record.isFirstBuyIAP)
 				{
 					// currentLevel is zero-based, hence +1; with no current level the last level
 					// number is used.
-					int n = Data.data.currentLevel != null ? Data.data.currentLevel.levelNumber + 1 : Director.GetLastLevelNumber();
+					int n = DataContainer<Root>.Data.currentLevel != null ? DataContainer<Root>.Data.currentLevel.levelNumber + 1 : Director.GetLastLevelNumber();
 					DWATTHelper.logEvent("FirstBuyIAP", string.Format("Level_{0}", n), "holidaypack");
 					// The first-purchase event is logged only once across all purchases.
-					userdata.record.isFirstBuyIAP = false;
+					DataContainer<Root>.Data.userdata.record.isFirstBuyIAP = false;
 				}
 
 				// Saves the bought and first-buy flags before the animation so they persist if it
 				// is cut short.
-				userdata.SaveContext();
+				DataContainer<Root>.Data.userdata.SaveContext();
 				
 				StartCoroutine(CoCoinAnimation());
 			}

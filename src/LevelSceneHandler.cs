@@ -43,13 +43,13 @@ public class LevelSceneHandler : MonoBehaviour, IGameScene
 		if (DataContainer<Data.Root>.Data.currentPackage == null)
 		{
 			SetCurrentPackage();
-			viewThemeIndex = DataContainer<Data.Root>.Data.currentPackage.index;
 
 			if(DataContainer<Data.Root>.Data.currentLevel == null)
 			{
 				SetCurrentLevel();
 			}
 		}
+		viewThemeIndex = DataContainer<Data.Root>.Data.currentPackage.index;
 			
 		isEnter = true;
 		StartCoroutine(CoUpdateThemeItems(viewThemeIndex));
@@ -103,11 +103,12 @@ public class LevelSceneHandler : MonoBehaviour, IGameScene
 	}
 
 	/// <summary>
-	/// Picks the last unlocked package in array order, which is the furthest one reached.
+	/// Picks the last unlocked package in array order, which is the furthest one reached; the first
+	/// if none is (a data set not played yet).
 	/// </summary>
 	void SetCurrentPackage()
 	{
-		Data.Package pkg = null;
+		Data.Package pkg = DataContainer<Data.Root>.Data.packages[0];
 
 		for (int i = 0, count = DataContainer<Data.Root>.Data.packages.Length; i < count; i++)
 		{

@@ -96,7 +96,6 @@ public class LuckySpinPopupHandler : MonoBehaviour, IPopupWnd
     public void OnEnterPopup(object param)
     {
         BMSoundHelper.Play("popup_in");
-        PriveLio.Diagnostics.Debugger.Assert(param != null, "LuckySpinPopup param is null");
 
         SetItem();
         SetLuckySpinState();

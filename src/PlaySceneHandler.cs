@@ -559,7 +559,7 @@ public class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
 			case ContinuePopupHandler.CONTINUEPOPUP_RESULT.STOP:
 				NoContinue();
 				break;
-			case ContinuePopupHandler.CONTINUEPOPUP_RESULT.COIN:
+			case ContinuePopupHandler.CONTINUEPOPUP_RESULT.ADDFIVEMOVE:
 				// Both paid continue paths raise tryCount, which is passed to ContinuePopup the
 				// next time the level fails.
 				puzzleCtrl.tryCount++;

@@ -168,7 +168,7 @@ public class PuzzleCtrl : MonoBehaviour
         // 마우스 입력으로 슈터 이동 상태 체크
         ///////////////////////////////////////////////////////////////
 
-        if (shooterState == ShooterState.None)
+        if (shooterState == ShooterState.Stay)
         {
             if (shooter == null)
             {
@@ -1083,7 +1083,7 @@ public class PuzzleCtrl : MonoBehaviour
     /// </summary>
     void MouseTouch()
     {
-        if (shooterState != ShooterState.None)
+        if (shooterState != ShooterState.Stay)
         {
             return;
         }
@@ -3553,7 +3553,7 @@ public class PuzzleCtrl : MonoBehaviour
     /// </summary>
     public void AddMove(int addMoveCount)
     {
-        if (shooterState != ShooterState.None)
+        if (shooterState != ShooterState.Stay)
         {
             return;
         }
@@ -3626,7 +3626,7 @@ public class PuzzleCtrl : MonoBehaviour
             return;
         }
 
-        if (shooterState != ShooterState.None)
+        if (shooterState != ShooterState.Stay)
         {
             return;
         }
@@ -3890,12 +3890,12 @@ public class PuzzleCtrl : MonoBehaviour
 
     public void BallFire(bool isActiveCancle = true)
     {
-        if (shooterState != ShooterState.None)
+        if (shooterState != ShooterState.Stay)
         {
             return;
         }
-        // shooterState is Stay while an item bubble is shown. Update only handles None, Move and
-        // Park, so aiming is paused until the state returns to None.
+        // Input is blocked (None) while the item bubble is made, then the shooter rests in Stay,
+        // where the player aims again.
         shooterState = ShooterState.None;
         Data.Bubble initShooter = new Data.Bubble();
         initShooter.t = (int)BubbleType.Fire;
@@ -3905,7 +3905,7 @@ public class PuzzleCtrl : MonoBehaviour
 
     public void BallBeam(bool isActiveCancle = true)
     {
-        if (shooterState != ShooterState.None)
+        if (shooterState != ShooterState.Stay)
         {
             return;
         }
@@ -3918,7 +3918,7 @@ public class PuzzleCtrl : MonoBehaviour
 
     public void BallLightning(bool isActiveCancle = true)
     {
-        if (shooterState != ShooterState.None)
+        if (shooterState != ShooterState.Stay)
         {
             return;
         }
@@ -3931,7 +3931,7 @@ public class PuzzleCtrl : MonoBehaviour
 
     public void BallRainbow(bool isActiveCancle = true)
     {
-        if (shooterState != ShooterState.None)
+        if (shooterState != ShooterState.Stay)
         {
             return;
         }

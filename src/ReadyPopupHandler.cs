@@ -84,8 +84,6 @@ public class ReadyPopupHandler : MonoBehaviour, IPopupWnd
 
 	void OnEscape()
 	{
-		// Escape passes a bool instead of the dictionary that the buttons pass, so the receiver
-		// has to handle both kinds of result.
-		Scene.ClosePopup("ReadyPopup", false);
+		Scene.ClosePopup("ReadyPopup", new Dictionary<string, object> { { "isPlay", false } });
 	}
 }

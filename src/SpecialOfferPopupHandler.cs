@@ -56,7 +56,7 @@ public class SpecialOfferPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
         // If the stored text does not parse, impressionTime stays DateTime.MinValue, remain is
         // negative and the loop never runs, leaving the timer text unchanged.
         DateTime impressionTime = new DateTime();
-        DateTime.TryParse(DataContainer.Data.userdata.Record.specialOfferImpressionTime, out impressionTime);
+        DateTime.TryParse(DataContainer<Data.Root>.Data.userdata.record.specialOfferImpressionTime, out impressionTime);
 
         // The stored value is used directly as the end of the offer, so it must hold the expiry
         // moment, not when the offer was first shown.
@@ -159,16 +159,16 @@ public class SpecialOfferPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
             {
                 var count = PriveLio.Wallet.GetItemCount(item.rewards[0].itemId);
 
-                if (DataContainer.Data.userdata.Record.isFirstBuyIAP)
+                if (DataContainer<Data.Root>.Data.userdata.record.isFirstBuyIAP)
                 {
                     // Logs the level being played as 1-based when in a level, otherwise the last
                     // level number.
-                    var stage = DataContainer.Data.currentLevel != null ? DataContainer.Data.currentLevel.levelNumber + 1 : Director.GetLastLevelNumber();
+                    var stage = DataContainer<Data.Root>.Data.currentLevel != null ? DataContainer<Data.Root>.Data.currentLevel.levelNumber + 1 : Director.GetLastLevelNumber();
                     DWATTHelper.logEvent("FirstBuyIAP", string.Format("Level_{0}", stage), "specialoffer1");
                     // Cleared and saved at once so the first-purchase event is sent only once per
                     // save.
-                    DataContainer.Data.userdata.Record.isFirstBuyIAP = false;
-                    DataContainer.Data.userdata.SaveContext();
+                    DataContainer<Data.Root>.Data.userdata.record.isFirstBuyIAP = false;
+                    DataContainer<Data.Root>.Data.userdata.SaveContext();
                 }
 
                 StartCoroutine(CoCoinAnimation());

@@ -54,12 +54,12 @@ public class StoreItem : MonoBehaviour
 
                 DWATTHelper.logEvent("Buy_Coin", iap, string.Empty);
 
-                if (DataContainer.Data.userdata.Record.isFirstBuyIAP)
+                if (DataContainer<Data.Root>.Data.userdata.record.isFirstBuyIAP)
                 {
-                    var stage = DataContainer.Data.currentLevel != null ? DataContainer.Data.currentLevel.levelNumber + 1 : Director.GetLastLevelNumber();
+                    var stage = DataContainer<Data.Root>.Data.currentLevel != null ? DataContainer<Data.Root>.Data.currentLevel.levelNumber + 1 : Director.GetLastLevelNumber();
                     DWATTHelper.logEvent("FirstBuyIAP", string.Format("Level_{0}", stage), iap);
-                    DataContainer.Data.userdata.Record.isFirstBuyIAP = false;
-                    DataContainer.Data.userdata.SaveContext();
+                    DataContainer<Data.Root>.Data.userdata.record.isFirstBuyIAP = false;
+                    DataContainer<Data.Root>.Data.userdata.SaveContext();
                 }
 
                 int postItemCount = Wallet.GetItemCount(item.rewards[0].itemId);

@@ -150,12 +150,12 @@ public class StorePopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
                 PriveLio.Diagnostics.Debugger.Assert(count == itemCount + item.rewards[0].count,
                     string.Format("{0} purchase error", name));
 
-                if (DataContainer.Data.userdata.Record.isFirstBuyIAP)
+                if (DataContainer<Data.Root>.Data.userdata.record.isFirstBuyIAP)
                 {
-                    var stage = DataContainer.Data.currentLevel != null ? DataContainer.Data.currentLevel.levelNumber + 1 : Director.GetLastLevelNumber();
+                    var stage = DataContainer<Data.Root>.Data.currentLevel != null ? DataContainer<Data.Root>.Data.currentLevel.levelNumber + 1 : Director.GetLastLevelNumber();
                     DWATTHelper.logEvent("FirstBuyIAP", string.Format("Level_{0}", stage), "adfree");
-                    DataContainer.Data.userdata.Record.isFirstBuyIAP = false;
-                    DataContainer.Data.userdata.SaveContext();
+                    DataContainer<Data.Root>.Data.userdata.record.isFirstBuyIAP = false;
+                    DataContainer<Data.Root>.Data.userdata.SaveContext();
                 }
             }
         });

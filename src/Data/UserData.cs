@@ -4,11 +4,6 @@ namespace Data
 	{
 		public UserRecord record = new UserRecord();
 
-		public UserRecord Record
-		{
-			get { return record; }
-		}
-
 		public void SaveContext()
 		{
 			DataContainer<Root>.SaveContext(record);

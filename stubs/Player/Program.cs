@@ -202,7 +202,11 @@ public static class Program
 		string text = go.GetComponent<TMPro.TextMeshPro>()?.text;
 		string sprite = go.GetComponent<tk2dBaseSprite>()?.spriteName;
 		if (all || text != null || sprite != null)
-			lines.Add("  " + path + (text != null ? " \"" + text.Replace("\n", "\\n") + "\"" : "") + (sprite != null ? " [" + sprite + "]" : ""));
+		{
+			Vector3 w = go.transform.position;
+			lines.Add("  " + path + (text != null ? " \"" + text.Replace("\n", "\\n") + "\"" : "") + (sprite != null ? " [" + sprite + "]" : "")
+				+ FormattableString.Invariant($" @{w.x * 100 + Screen.width / 2:0},{w.y * 100 + Screen.height / 2:0}"));
+		}
 		foreach (Transform child in go.transform)
 			List(child.gameObject, path + "/" + child.name, lines, all);
 	}

@@ -48,5 +48,20 @@ public class tk2dUIScrollableArea : MonoBehaviour
 {
 	public GameObject contentContainer;
 	public float ContentLength, VisibleAreaLength;
-	public float Value; // 0..1 of the scrollable range
+	[NonSerialized] public GameObject SendMessageTarget; // set by the scene (SceneValues)
+	[NonSerialized] public string SendMessageOnScrollMethodName = "";
+	float value;
+
+	// 0..1 of the scrollable range: the content (laid out upwards) moves down by as much, and the target hears of it
+	public float Value
+	{
+		get { return value; }
+		set
+		{
+			this.value = Mathf.Clamp01(value);
+			contentContainer.transform.localPosition = new Vector3(0, -this.value * (ContentLength - VisibleAreaLength), 0);
+			if (SendMessageTarget != null)
+				foreach (var b in SendMessageTarget.GetComponents<MonoBehaviour>()) Engine.Message(b, SendMessageOnScrollMethodName);
+		}
+	}
 }

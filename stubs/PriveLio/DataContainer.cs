@@ -84,12 +84,3 @@ public static class DataContainer<T> where T : class, new()
 		PlayerPrefs.Save();
 	}
 }
-
-// The older non-generic name some callers use.
-public static class DataContainer
-{
-	public static global::Data.Root Data
-	{
-		get { return DataContainer<global::Data.Root>.Data; }
-	}
-}

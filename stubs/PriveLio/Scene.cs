@@ -65,6 +65,9 @@ public static class Scene
 				Handler<IGameScene>(scene)?.OnLeaveScene();
 				UnityEngine.Object.DestroyImmediate(scene);
 			}
+			// the old scene's popups go with it
+			popups.ForEach(p => UnityEngine.Object.DestroyImmediate(p.go));
+			popups.Clear(); queue.Clear();
 			scene = SceneBuilder.Build(sceneName, SceneBuilder.FindType(sceneName + "Handler"));
 			var h = Handler<IGameScene>(scene);
 			h.OnEnterScene(param);

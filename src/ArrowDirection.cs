@@ -1,0 +1,12 @@
+/// <summary>
+/// Where a tutorial's pointing arrow points.
+/// </summary>
+public enum ArrowDirection
+{
+	None = 0,
+	Up,
+	Down,
+	Left,
+	RightUp,
+	RightDown
+}

@@ -1,0 +1,9 @@
+/// <summary>
+/// The button that closed the level clear popup.
+/// </summary>
+public enum ClearType
+{
+	Next = 0,
+	Close,
+	Replay
+}

@@ -1,0 +1,8 @@
+public enum GAMESTATE
+{
+	PENDING = 0,
+	PLAY,
+	BONUS,
+	FINAL,
+	OVER
+}
