@@ -1,17 +1,81 @@
 using System;
 using System.IO;
+using UnityEngine;
 using Xunit;
 
 public class BootTests
 {
+	static string Prefs(string save) => File.ReadAllText(Path.Combine(save, "PlayerPrefs.json"));
+
+	static void WritePrefs(string save, string json) => File.WriteAllText(Path.Combine(save, "PlayerPrefs.json"), json);
+
 	[Fact]
 	public void FirstStartOpensLevelOneAndSavesTheRecords()
 	{
 		string save = Player.NewSave();
 		string output = Player.Play("show", save);
-		Assert.Contains("started: scene PlayScene", output);
-		string prefs = File.ReadAllText(Path.Combine(save, "PlayerPrefs.json"));
+		Assert.Contains("started: scene PlayScene, popups [ReadyRibbonPopup]", output);
+		Assert.Contains("[ads] banner 273 shown", output);
+		string prefs = Prefs(save);
 		Assert.Contains("first_run_time", prefs);
-		Assert.Contains("Episode1.0", prefs);
+		Assert.Matches("\"[AB]\\.Episode1\\.0\":\"\\{\\\\\"locked\\\\\":false", prefs);
+		Assert.Contains("isFirstPlay\\\":true", prefs);
+	}
+
+	[Fact]
+	public void StartAfterLevelOneIsClearedOpensTheMap()
+	{
+		string save = Player.NewSave();
+		// level 1: red at columns 3-5 and blue at 6-8 of the top row; the shooters come red, then blue
+		string first = Player.Play("wait 2; click Close; wait 1; press 300 900; release; wait 3; press 430 900; release; wait 8", save);
+		Assert.Contains("[analytics] endStage clear 3", first);
+		string second = Player.Play("show", save);
+		Assert.Contains("started: scene LevelScene", second);
+		Assert.DoesNotContain("first_run_time", second);
+	}
+
+	[Fact]
+	public void MigrationMultipliesOldCoinsOnceAndResetsTheHolidayFlagsEachYear()
+	{
+		string save = Player.NewSave();
+		WritePrefs(save, "{\"Profile_InstallVersion\":\"1.0.5\",\"Wallet_coin\":10,\"HOLLYDAY_YEAR\":2000,"
+			+ "\"userdata\":\"{\\\"isBuyHolidayPack\\\":true,\\\"isOpendHolidayPack\\\":true}\"}");
+		Player.Play("", save);
+		Player.Play("", save);
+		string prefs = Prefs(save);
+		Assert.Contains("\"Wallet_coin\":100,", prefs);
+		Assert.Contains("\"HOLLYDAY_YEAR\":" + DateTime.Today.Year, prefs);
+		Assert.Contains("isBuyHolidayPack\\\":false", prefs);
+	}
+
+	[Fact]
+	public void LevelsAreNumberedAcrossPacksAndTheLastUnlockedIsFound()
+	{
+		Directory.SetCurrentDirectory(Player.Root);
+		Engine.SaveDir = Player.NewSave();
+		Engine.Reset();
+		DataContainer<Data.Root>.SetPostfix("A");
+		var packages = DataContainer<Data.Root>.Data.packages;
+		foreach (var p in packages) foreach (var l in p.levels) l.levelNumber = -1;
+		Director.InitLevelNumber();
+		Assert.Equal(0, packages[0].levels[0].levelNumber);
+		Assert.Equal(20, packages[1].levels[0].levelNumber);
+		Assert.Equal(1, packages[1].index);
+
+		packages[0].record.locked = false;
+		packages[0].levels[0].record.locked = false;
+		packages[0].levels[4].record.locked = false;
+		Assert.Equal(5, Director.GetLastLevelNumber());
+		packages[1].record.locked = false;
+		Assert.Equal(0, Director.GetLastLevelNumber());
+	}
+
+	[Fact]
+	public void VersionScoreReadsThreeNumbers()
+	{
+		Assert.Equal(10008, Director.GetVersionScore("1.0.8"));
+		Assert.Equal(20103, Director.GetVersionScore("2.1.3"));
+		Assert.Equal(-1, Director.GetVersionScore("1.0"));
+		Assert.Equal(-1, Director.GetVersionScore("1.x.0"));
 	}
 }

@@ -58,7 +58,8 @@ namespace UnityEngine
 		public static void Save()
 		{
 			Directory.CreateDirectory(Engine.SaveDir);
-			System.IO.File.WriteAllText(File, JsonSerializer.Serialize(Values));
+			System.IO.File.WriteAllText(File, JsonSerializer.Serialize(Values,
+				new JsonSerializerOptions { Encoder = System.Text.Encodings.Web.JavaScriptEncoder.UnsafeRelaxedJsonEscaping }));
 		}
 		public static bool HasKey(string key) => Values.ContainsKey(key);
 		public static void DeleteKey(string key) => Values.Remove(key);
