@@ -1,18 +1,12 @@
-using Holoville.HOTween;
 using UnityEngine;
 
 /// <summary>
-/// Pooled blast of a bomb bubble; goes back to the pool when its particles end.
+/// Pooled blast of a bomb bubble.
 /// </summary>
-public class BurningBigHandler : BMRecycler
+public class BurningBigHandler : PooledParticle
 {
-	public ParticleSystem particle;
-
 	public void Play()
 	{
-		particle.Play();
-		Sequence seq = new Sequence(new SequenceParms().OnComplete(() => BMPool.Abandon(gameObject)));
-		seq.AppendInterval(particle.duration);
-		seq.Play();
+		PlayParticle();
 	}
 }

@@ -1,18 +1,12 @@
-using Holoville.HOTween;
 using UnityEngine;
 
 /// <summary>
-/// Pooled flames on a bubble a bomb pops; goes back to the pool when its particles end.
+/// Pooled flames on a bubble a bomb pops.
 /// </summary>
-public class BurningSmallHandler : BMRecycler
+public class BurningSmallHandler : PooledParticle
 {
-	public ParticleSystem particle;
-
 	public void Play()
 	{
-		particle.Play();
-		Sequence seq = new Sequence(new SequenceParms().OnComplete(() => BMPool.Abandon(gameObject)));
-		seq.AppendInterval(particle.duration);
-		seq.Play();
+		PlayParticle();
 	}
 }

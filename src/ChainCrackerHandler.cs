@@ -1,18 +1,12 @@
-using Holoville.HOTween;
 using UnityEngine;
 
 /// <summary>
-/// Pooled pieces of a broken chain; goes back to the pool when its particles end.
+/// Pooled pieces of a broken chain.
 /// </summary>
-public class ChainCrackerHandler : BMRecycler
+public class ChainCrackerHandler : PooledParticle
 {
-	public ParticleSystem particle;
-
 	public void Play()
 	{
-		particle.Play();
-		Sequence seq = new Sequence(new SequenceParms().OnComplete(() => BMPool.Abandon(gameObject)));
-		seq.AppendInterval(particle.duration);
-		seq.Play();
+		PlayParticle();
 	}
 }
