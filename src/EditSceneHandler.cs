@@ -140,6 +140,8 @@ public class EditSceneHandler : MonoBehaviour, IGameScene, IHandlerBase
         }
 
         conditions.starCount = level.boardCondition.starScore;
+        // levelIndex (1-based) follows the level shown, which Play and the data set switch reopen.
+        conditions.levelIndex = level.num + 1;
         // Refreshes the preview of the bubble currently selected for painting.
         currentBubble.SetData(editCtrl.currentBubble, BubbleState.Stay);
     }
@@ -147,7 +149,9 @@ public class EditSceneHandler : MonoBehaviour, IGameScene, IHandlerBase
     private void OnLevelLoad(int index)
     {
         // levelIndex is 1-based, so index 3 loads levels[2]. An index past the end is ignored and
-        // leaves the current level on screen.
+        // leaves the current level on screen. The package named in the conditions is read first.
+        if (String.IsNullOrEmpty(conditions.packageName) == false)
+            LoadPackage(conditions.packageName);
         if (editPackage == null || index - 1 >= editPackage.levels.Length)
             return;
         level = editPackage.levels[index - 1];
@@ -159,7 +163,13 @@ public class EditSceneHandler : MonoBehaviour, IGameScene, IHandlerBase
         DeleteLevel(index);
         LoadPackage(conditions.packageName);
         // If the deleted level was the last one, the editor steps back to the previous level.
-        // Otherwise it shows the level that moved into the deleted slot.
+        // Otherwise it shows the level that moved into the deleted slot. A pack left empty shows
+        // an empty board.
+        if (editPackage.levels.Length == 0)
+        {
+            Init();
+            return;
+        }
         if (editPackage.levels.Length - 1 < index)
         {
             level = editPackage.levels[index - 1];

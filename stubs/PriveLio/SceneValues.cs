@@ -14,27 +14,25 @@ public static class SceneValues
 				p.viewCamera.transform.localPosition = new Vector3(0, -4.2f, -10f);
 				var area = new GameObject("touchArea") { tag = "_PlayTouchArea" };
 				area.transform.SetParent(p.transform, false);
-				area.transform.localPosition = new Vector3(0, -4.2f, 0);
-				area.AddComponent<BoxCollider>().size = new Vector3(Screen.width / 100f, Screen.height / 100f, 1);
+				area.transform.localPosition = new Vector3(0, -2.8f, 0); // from the screen's top down to pixel 280, above the bottom bar
+				area.AddComponent<BoxCollider>().size = new Vector3(Screen.width / 100f, 8.56f, 1);
 				for (int i = 0; i < 7; i++) p.directions.Add(new GameObject("directions[" + p.directions.Count + "]"));
 				p.directions.ForEach(d => { d.transform.SetParent(p.transform, false); d.AddComponent<tk2dSprite>(); d.SetActive(false); });
-				p.currentPosition.transform.localPosition = new Vector3(0, -6.5f, 0);
-				p.nextPosition.transform.localPosition = new Vector3(-1.2f, -6.8f, 0);
-				p.thirdPosition.transform.localPosition = new Vector3(-1.8f, -6.9f, 0);
-				p.fourthPosition.transform.localPosition = new Vector3(-2.4f, -7f, 0);
+				var slots = new[] { p.currentPosition, p.nextPosition, p.thirdPosition, p.fourthPosition }; // 2307: the slots move with the shooter board
+				for (int i = 0; i < 4; i++) { slots[i].transform.SetParent(p.shooterBoard.transform, false); slots[i].transform.localPosition = i == 0 ? Vector3.zero : new Vector3(-0.6f * (i + 1), -0.3f, 0); }
 				p.dropPosition.transform.localPosition = new Vector3(0, -9f, 0);
 				break;
-			case LevelSceneHandler l: // LevelSceneHandler.cs:170, 280, 288: the scroll area spans the screen, its origin 9 below the middle (the jump's -9f), and calls OnScroll
-				l.scrollTop.transform.localPosition = new Vector3(0, 5.68f, 0);
-				l.scrollBottom.transform.localPosition = new Vector3(0, -5.68f, 0);
-				l.scroll.transform.localPosition = new Vector3(0, -9f, 0);
-				l.scroll.SendMessageTarget = l.gameObject;
-				l.scroll.SendMessageOnScrollMethodName = "OnScroll";
+			case LevelSceneHandler l: // LevelSceneHandler.cs:171, 281, 289: the scroll area spans the screen from 9 below its middle (the jump's -9f) and calls OnScroll
+				l.scrollTop.transform.localPosition = Vector3.up * 5.68f; l.scrollBottom.transform.localPosition = Vector3.down * 5.68f;
+				l.scroll.transform.localPosition = Vector3.down * 9f; l.scroll.SendMessageTarget = l.gameObject; l.scroll.SendMessageOnScrollMethodName = "OnScroll";
+				break;
+			case EditLevelConditions e: // EditSceneHandler.cs:454 reads fixedBubble.Length; Unity's serializer holds an empty array, never null
+				e.fixedBubble = new BubbleColor[0];
 				break;
 			case LuckySpinPopupHandler p: // LuckySpinPopupHandler.cs:280, 578, 619: the close button's collider
 				p.closeBtn.AddComponent<BoxCollider>();
 				break;
-			case StorePopupHandler s: // StorePopupHandler.cs:101, 169: the coin rows are the StoreItems, each with its product id and a button
+			case StorePopupHandler s: // StorePopupHandler.cs:103, 169: the coin rows are the StoreItems, each with its product id and a button
 				foreach (var i in s.storeItems) Object.DestroyImmediate(i.gameObject);
 				s.storeItems = new[] { Pack(s.coin15, "coin15"), Pack(s.coin90, "coin90"), Pack(s.coin200, "coin200") };
 				break;
