@@ -185,7 +185,16 @@ public static class Program
 	static string Show(string path)
 	{
 		var lines = new System.Collections.Generic.List<string> { State() };
-		if (path != null) List(Find(path), path, lines, true);
+		if (path != null)
+		{
+			var go = Find(path);
+			List(go, path, lines, true);
+			// what Unity's inspector shows of the object's scripts: their plain public fields
+			foreach (var c in go.GetComponents<MonoBehaviour>())
+				foreach (var f in c.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public))
+					if (f.FieldType.IsPrimitive || f.FieldType.IsEnum || f.FieldType == typeof(string) || f.FieldType.IsArray && !typeof(UnityEngine.Object).IsAssignableFrom(f.FieldType.GetElementType()))
+						lines.Add("  " + f.Name + " = " + (f.GetValue(c) is Array a ? string.Join(",", a.Cast<object>()) : f.GetValue(c)));
+		}
 		else
 		{
 			foreach (var name in new[] { Scene.CurrentScene, Scene.CurrentOverlay }.Concat(Scene.OpenPopups).Where(n => n != null))
