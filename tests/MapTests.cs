@@ -28,42 +28,45 @@ public class MapTests
 		return save;
 	}
 
-	static string Prefs(string save) => File.ReadAllText(Path.Combine(save, "PlayerPrefs.json"));
+	static string Pref(string save, string key) =>
+		System.Text.Json.JsonDocument.Parse(File.ReadAllText(Path.Combine(save, "PlayerPrefs.json"))).RootElement.GetProperty(key).ToString();
 
-	// The player's own start in-process, then the commands; its objects stay for a look.
-	static string Run(string save, string commands)
+	// The player's own start in-process; its objects stay for a look.
+	static void Start(string save)
 	{
-		var output = new StringWriter();
 		Directory.SetCurrentDirectory(Player.Root);
 		Engine.SaveDir = save;
-		Engine.Output = output;
-		try { Program.Run(new StringReader(commands.Replace("; ", "\n"))); }
-		finally { Engine.Output = Console.Out; }
+		Program.Run(new StringReader(""));
 		Assert.Empty(Engine.Errors);
-		return output.ToString();
 	}
 
 	static T Handler<T>() => Scene.Handlers().OfType<T>().First();
 
-	static bool InView(string level) => Math.Abs(GameObject.Find(level).transform.position.y) < Screen.height / 200f;
+	// Whether the level's icon is on the screen's height in this `show`'s listing.
+	static bool InView(string show, string level)
+	{
+		var m = System.Text.RegularExpressions.Regex.Match(show, "/" + level + "/number \"\\d+\" @-?\\d+,(-?\\d+)");
+		int y = int.Parse(m.Groups[1].Value);
+		return y >= 0 && y <= Screen.height;
+	}
 
 	[Fact]
 	public void MapShowsTheLevelsAndOverlayWithTheCurrentLevelInViewAndScrolls()
 	{
-		string output = Run(Save(1), "show; click OnClick " + Map + "Level36; key Escape; scene LevelScene; wait 1");
-		Assert.Contains(Map + "Level1/number \"1\"", output);
-		Assert.Contains(Map + "Level1/star [star_2]", output);
-		Assert.Contains(Map + "Level40/number \"40\"", output);
-		Assert.Contains(Map + "Level3/lockIcon", output);
-		Assert.DoesNotContain(Map + "Level2/lockIcon", output);
-		Assert.Contains("SettingOverlay/coincount \"0\"", output);
-		Assert.Contains("SettingOverlay/starcount \"2\"", output);
-		// level 36 (pack 2) was picked; back on the map it is in view
-		Assert.True(InView("Level36"));
-		Handler<LevelSceneHandler>().scroll.Value = 0.1f;
-		Engine.Run(1);
-		Assert.True(InView("Level7"));
-		Assert.False(InView("Level36"));
+		string output = Player.Play("show; click OnClick " + Map + "Level36; key Escape; scene LevelScene; show; set LevelScene/scroll Value 0.1; show", Save(1));
+		var shows = output.Split("\nscene LevelScene, popups [").Skip(1).ToArray();
+		Assert.Contains(Map + "Level1/number \"1\"", shows[0]);
+		Assert.Contains(Map + "Level1/star [star_2]", shows[0]);
+		Assert.Contains(Map + "Level40/number \"40\"", shows[0]);
+		Assert.Contains(Map + "Level3/lockIcon", shows[0]);
+		Assert.DoesNotContain(Map + "Level2/lockIcon", shows[0]);
+		Assert.Contains("SettingOverlay/coincount \"0\"", shows[0]);
+		Assert.Contains("SettingOverlay/starcount \"2\"", shows[0]);
+		Assert.True(InView(shows[0], "Level2"));
+		// level 36 (the second pack) picked: back on the map it is in view; scrolling down brings the first pack
+		Assert.True(InView(shows[1], "Level36"));
+		Assert.True(InView(shows[2], "Level7"));
+		Assert.False(InView(shows[2], "Level36"));
 	}
 
 	[Fact]
@@ -79,7 +82,7 @@ public class MapTests
 		Assert.Contains("key Escape: scene LevelScene, popups []", output);
 		Assert.Contains("clicked OnClickClose on ReadyPopup: scene LevelScene, popups []", output);
 		Assert.Contains("scene PlayScene", output);
-		Assert.Contains("\"A.Episode1.2\":\"{\\u0022locked\\u0022:false", Prefs(save));  // the tapped locked level opened
+		Assert.Contains("\"locked\":false", Pref(save, "A.Episode1.2"));  // the tapped locked level opened
 	}
 
 	[Fact]
@@ -99,9 +102,9 @@ public class MapTests
 	{
 		string save = Save(5, ("REWARD", "1,1,0,0,0,0,0"), ("REWARD_TIME", "2000/01/01 10:00:00"));
 		Player.Play("click OnClickClaim; wait 3", save);
-		Assert.Contains("\"REWARD\":\"1,1,1,0,0,0,0\"", Prefs(save));
-		Assert.Contains("\"Wallet_coin\":40", Prefs(save));
-		Assert.Contains("\"Wallet_beam\":1", Prefs(save));
+		Assert.Equal("1,1,1,0,0,0,0", Pref(save, "REWARD"));
+		Assert.Equal("40", Pref(save, "Wallet_coin"));
+		Assert.Equal("1", Pref(save, "Wallet_beam"));
 		string output = Player.Play("", Save(5, ("REWARD", "1,1,1,1,1,1,1")));
 		Assert.Contains("started: scene LevelScene, popups []", output);
 	}
@@ -116,6 +119,7 @@ public class MapTests
 		Assert.Contains("SettingOverlay/coincount \"100\"", output);
 		Assert.Contains("LuckySpinPopup/timerText \"11:59:", output);
 		Assert.Contains("LuckySpinPopup/timerText \"07:59:", output);
+		Assert.DoesNotContain("[assert]", output);
 	}
 
 	[Fact]
@@ -171,7 +175,7 @@ public class MapTests
 	{
 		string output = Player.Play("", Save(1, ("userdata", "{\"isFirstCoinPoor\":false}")));
 		Assert.Contains("started: scene LevelScene, popups [SpecialOfferPopup]", output);
-		output = Player.Play("show", Save(1));
+		output = Player.Play("show", Save(16, OffersSeen.Append(("REWARD_TIME", Now)).ToArray()));  // its 3 days are over
 		Assert.Contains("started: scene LevelScene, popups []", output);
 		Assert.Contains("SettingOverlay/specialOfferText \"\"", output);
 	}
@@ -197,7 +201,7 @@ public class MapTests
 	[Fact]
 	public void PrivacyNoticeIsOfferedInTheEU()
 	{
-		Run(Save(1), "");
+		Start(Save(1));
 		BMGDPR.InEU = true;
 		Engine.Message(Handler<SettingOverlayHandler>(), "OnClickSetting");
 		Assert.True(Handler<SettingPopupHandler>().privacypolicy.activeSelf);
@@ -231,7 +235,7 @@ public class MapTests
 	[Fact]
 	public void DataSetSwitchSwapsTheSetsAndReloadsTheMap()
 	{
-		Run(Save(1), "");
+		Start(Save(1));
 		Profile.IsEnableCheat = true;
 		Scene.ChangeTo("LevelScene");
 		Engine.Run(1);
