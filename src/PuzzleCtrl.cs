@@ -349,6 +349,9 @@ public class PuzzleCtrl : MonoBehaviour
         ///////////////////////////////////////////////////////////////
         DirectionActive(false);
         GuideAreaActive(false);
+        // Raised at the clear's start, so the add-move button hides (it was never raised).
+        if (onPuzzleClearStart != null)
+            onPuzzleClearStart();
 
         StartCoroutine(CoClearAnimation());
     }
@@ -427,9 +430,12 @@ public class PuzzleCtrl : MonoBehaviour
         GenerateShooter(true, true);
 
         // A beam added at level start goes through the item shooter with no cancel button, so it
-        // cannot be cancelled.
+        // cannot be cancelled. Like the continue's beam it is free (not taken from the Wallet).
         if (isAddBeam)
+        {
+            hasBeamBubble = true;
             BallBeam(false);
+        }
 
         grid.transform.localPosition = Vector3.zero;
         StartCoroutine(CoBoardPosition(IsStart, null));
@@ -3049,6 +3055,10 @@ public class PuzzleCtrl : MonoBehaviour
     /// </summary>
     public void DirectionActive(bool isActive, BubbleHandler _shooter = null)
     {
+        // Hidden dots are redrawn for the next aim even along the same direction (a repeated aim
+        // showed none and shot nothing).
+        if (!isActive)
+            prevShooterDirection = Vector3.zero;
         for (int i = 0; i < directionCount; i++)
         {
             if (isActive)

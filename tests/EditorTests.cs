@@ -27,18 +27,7 @@ public class EditorTests
 	}
 
 	// The player in-process in the working folder, EditScene open on Episode1; its objects stay for a look.
-	string Run(string commands)
-	{
-		var output = new StringWriter();
-		string cwd = Directory.GetCurrentDirectory();
-		Directory.SetCurrentDirectory(dir);
-		Engine.SaveDir = save;
-		Engine.Output = output;
-		try { Program.Run(new StringReader("scene EditScene\nset " + Cond + " packageName Episode1\n" + commands.Replace("; ", "\n"))); }
-		finally { Engine.Output = Console.Out; Directory.SetCurrentDirectory(cwd); }
-		Assert.Empty(Engine.Errors);
-		return output.ToString();
-	}
+	string Run(string commands) => Player.PlayHere("scene EditScene; set " + Cond + " packageName Episode1; " + commands, save, dir);
 
 	string Text(string set = "A", string pack = "Episode1") => File.ReadAllText(Path.Combine(dir, "Assets/Data/text", set, pack + "_package.txt"));
 	Level[] Levels(string set = "A", string pack = "Episode1") => JsonReader.Deserialize<Level[]>(Text(set, pack));

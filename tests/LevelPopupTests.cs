@@ -59,18 +59,8 @@ public class LevelPopupTests
 	static int Lines(string output, string part) => output.Split('\n').Count(l => l.Contains(part));
 
 	// The player's own start in-process on the easy levels (or the game's own), then the commands; its objects stay for a look.
-	static string Run(string save, string commands, bool gameLevels = false)
-	{
-		var output = new StringWriter();
-		string dir = Directory.GetCurrentDirectory();
-		int seed = Engine.Seed;
-		Directory.SetCurrentDirectory(gameLevels ? Player.Root : EasyLevels.Value);
-		Engine.Seed = 1; Engine.SaveDir = save; Engine.Output = output;
-		try { Program.Run(new StringReader(commands.Replace("; ", "\n"))); }
-		finally { Engine.Output = Console.Out; Engine.Seed = seed; Directory.SetCurrentDirectory(dir); }
-		Assert.Empty(Engine.Errors);
-		return output.ToString();
-	}
+	static string Run(string save, string commands, bool gameLevels = false) =>
+		Player.PlayHere(commands, save, gameLevels ? Player.Root : EasyLevels.Value);
 
 	static T Handler<T>() => Scene.Handlers().OfType<T>().First();
 
@@ -159,7 +149,8 @@ public class LevelPopupTests
 	[Fact]
 	public void FailPopupRetriesPlainOrWithABeamByVideoOrLeavesForTheMap()
 	{
-		string output = Run(Save("A", 7), Play(8) + "; " + Misses + "; key Escape; show Fail2Popup; click OnClickRetry; wait 3; show PlayScene/remainCount; "
+		string save = Save("A", 7);
+		string output = Run(save, Play(8) + "; " + Misses + "; key Escape; show Fail2Popup; click OnClickRetry; wait 3; show PlayScene/remainCount; "
 			+ Misses + "; click OnClickNo; click OnClickRetry2; wait 3; show PlayScene/puzzleCtrl/shooterBoard; " + Misses + "; click OnClickNo; key Escape; wait 2");
 		Assert.Contains("key Escape: scene PlayScene, popups [Fail2Popup]", output);
 		Assert.Contains("Fail2Popup/btnRetry2", output);                   // level 8: the video retry is offered
@@ -167,6 +158,7 @@ public class LevelPopupTests
 		Assert.Equal(3, Lines(output, "startStage Level_8"));
 		Assert.Contains("shooterBoard/shooter/sprite [icon_beam]", output);
 		Assert.Contains("scene LevelScene", output.Split("key Escape").Last());
+		Assert.DoesNotContain("\"Wallet_beam\":-1", File.ReadAllText(Path.Combine(save, "PlayerPrefs.json")));  // the video's beam is free
 	}
 
 	[Fact]

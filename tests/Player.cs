@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using UnityEngine;
 using Xunit;
 
 // xunit runs the in-process tests one at a time: the engine stand-in is one static world.
@@ -42,5 +43,19 @@ public static class Player
 		p.WaitForExit();
 		Assert.DoesNotContain("[exception]", output);
 		return output;
+	}
+
+	/// <summary>The same in this process, in workDir (the engine stand-in is one static world, so the game's
+	/// objects stay for a look afterwards); asserts no exception was reported.</summary>
+	public static string PlayHere(string commands, string save, string workDir = null, int seed = 1)
+	{
+		var output = new StringWriter();
+		string cwd = Directory.GetCurrentDirectory();
+		Directory.SetCurrentDirectory(workDir ?? Root);
+		Engine.Seed = seed; Engine.SaveDir = save; Engine.Output = output;
+		try { Program.Run(new StringReader(commands.Replace("; ", "\n"))); }
+		finally { Engine.Output = Console.Out; Directory.SetCurrentDirectory(cwd); }
+		Assert.Empty(Engine.Errors);
+		return output.ToString();
 	}
 }

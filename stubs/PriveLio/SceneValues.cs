@@ -8,7 +8,7 @@ public static class SceneValues
 	{
 		switch (c)
 		{
-			case PuzzleCtrl p: // PuzzleCtrl.cs:162 curtain off; 1097 the touch area; 3058 the aim dots' sprites; 2289 the board at the top, the shooters 14.1 rows below it
+			case PuzzleCtrl p: // PuzzleCtrl.cs:162 curtain off; 1100 the touch area; 3065 the aim dots' sprites; 2292 the board at the top, the shooters 14.1 rows below it
 				p.playCurtain.SetActive(false);
 				p.transform.localPosition = new Vector3(0, 4.2f, 0);
 				p.viewCamera.transform.localPosition = new Vector3(0, -4.2f, -10f);
@@ -18,7 +18,7 @@ public static class SceneValues
 				area.AddComponent<BoxCollider>().size = new Vector3(Screen.width / 100f, 8.56f, 1);
 				for (int i = 0; i < 7; i++) p.directions.Add(new GameObject("directions[" + p.directions.Count + "]"));
 				p.directions.ForEach(d => { d.transform.SetParent(p.transform, false); d.AddComponent<tk2dSprite>(); d.SetActive(false); });
-				var slots = new[] { p.currentPosition, p.nextPosition, p.thirdPosition, p.fourthPosition }; // 2307: the slots move with the shooter board
+				var slots = new[] { p.currentPosition, p.nextPosition, p.thirdPosition, p.fourthPosition }; // 2296: the slots move with the shooter board
 				for (int i = 0; i < 4; i++) { slots[i].transform.SetParent(p.shooterBoard.transform, false); slots[i].transform.localPosition = i == 0 ? Vector3.zero : new Vector3(-0.6f * (i + 1), -0.3f, 0); }
 				p.dropPosition.transform.localPosition = new Vector3(0, -9f, 0);
 				break;
