@@ -1,4 +1,4 @@
-// Stand-in for the framework's service locator (gaps.md P2, Model A): the billing and ad services.
+// Stand-in for the framework's service locator: the billing and ad services.
 namespace PriveLio.Binding { }
 
 namespace PriveLio

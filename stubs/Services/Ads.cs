@@ -21,7 +21,7 @@ namespace PriveLio
 
 		public static void ShowInterstitial(string zoneId, bool flag, Action<bool> callback)
 		{
-			bool shown = Time.realtimeSinceStartup >= skipUntil && Wallet.GetItemCount("adfree") <= 0;
+			bool shown = Time.realtimeSinceStartup >= skipUntil;
 			Engine.Log("[ads] interstitial " + zoneId + (shown ? " shown" : " skipped"));
 			if (callback != null) callback(shown);
 		}

@@ -43,8 +43,8 @@ namespace PriveLio.Store
 			Add("coin200", "$9.99", P("coin", 2000));
 		}
 
-		// True once a purchase has been paid (never, unless a test lets one through).
-		public static bool IsRich { get { return PlayerPrefs.GetInt("UncleBill_IsRich", 0) == 1; } }
+		// No purchase is ever made here.
+		public static bool IsRich { get { return false; } }
 
 		public static void OpenStore() { Engine.Log("[billing] app store page opened"); }
 
@@ -71,7 +71,6 @@ public static class StoreService
 			if (callback != null) callback(false);
 			return;
 		}
-		PlayerPrefs.SetInt("UncleBill_IsRich", 1);  // before Gain: wallet listeners check IsRich
 		foreach (var reward in item.rewards)
 			Wallet.Gain(reward.itemId, reward.count, "IAP");
 		Wallet.Save();
