@@ -349,7 +349,7 @@ public class PuzzleCtrl : MonoBehaviour
         ///////////////////////////////////////////////////////////////
         DirectionActive(false);
         GuideAreaActive(false);
-        // Raised at the clear's start, so the add-move button hides (it was never raised).
+        // Raised at the clear's start, so the add-move button hides.
         if (onPuzzleClearStart != null)
             onPuzzleClearStart();
 
@@ -3055,8 +3055,7 @@ public class PuzzleCtrl : MonoBehaviour
     /// </summary>
     public void DirectionActive(bool isActive, BubbleHandler _shooter = null)
     {
-        // Hidden dots are redrawn for the next aim even along the same direction (a repeated aim
-        // showed none and shot nothing).
+        // Hidden dots are shown again by the next aim, even along the same direction.
         if (!isActive)
             prevShooterDirection = Vector3.zero;
         for (int i = 0; i < directionCount; i++)
