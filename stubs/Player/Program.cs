@@ -36,6 +36,7 @@ public static class Program
 			var words = line.Trim().Split(' ', StringSplitOptions.RemoveEmptyEntries);
 			if (words.Length == 0 || words[0].StartsWith("#")) continue;
 			try { Engine.Log(Command(words)); }
+			catch (ArgumentException ex) { Engine.Log("error: " + ex.Message); }
 			catch (Exception ex) { Engine.Report(ex is TargetInvocationException t ? t.InnerException : ex); }
 		}
 		Quit();
@@ -131,6 +132,8 @@ public static class Program
 			args = new object[] { Find(path).GetComponent(m.GetParameters()[0].ParameterType) };
 		else if (path != null)
 		{
+			// an open popup covers the buttons of the scene and overlay
+			if (Scene.OpenPopups.Any() && path.Split('/')[0] != Scene.OpenPopups.Last()) return "covered by a popup: " + method + " refused";
 			target = Find(path).GetComponents<MonoBehaviour>().FirstOrDefault(c => Method(c, method) != null);
 			m = target != null ? Method(target, method) : null;
 		}
