@@ -26,12 +26,10 @@ public class BootTests
 	public void StartAfterLevelOneIsClearedOpensTheMap()
 	{
 		string save = Player.NewSave();
-		// level 1: red at columns 3-5 and blue at 6-8 of the top row; the shooters come red, then blue
-		string first = Player.Play("wait 2; click Close; wait 1; press 300 900; release; wait 3; press 430 900; release; wait 8", save);
-		Assert.Contains("[analytics] endStage clear 3", first);
-		string second = Player.Play("show", save);
-		Assert.Contains("started: scene LevelScene", second);
-		Assert.DoesNotContain("first_run_time", second);
+		WritePrefs(save, "{\"BMTool_UniqueIndex2\":0,\"BMPlatform_HasRun\":1,\"A.Episode1.0\":\"{\\\"locked\\\":false,\\\"isClear\\\":true}\"}");
+		string output = Player.Play("", save);
+		Assert.Contains("started: scene LevelScene, popups [], overlay SettingOverlay", output);
+		Assert.DoesNotContain("first_run_time", Prefs(save));
 	}
 
 	[Fact]
