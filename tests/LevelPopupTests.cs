@@ -49,12 +49,9 @@ public class LevelPopupTests
 			d[set + ".Episode" + (i / 20 + 1) + "." + (i % 20)] = "{\"locked\":false,\"isClear\":" + (i < cleared ? "true" : "false") + "}";
 		}
 		foreach (var p in prefs) d[p.key] = p.value;
-		string save = Player.NewSave();
-		File.WriteAllText(Path.Combine(save, "PlayerPrefs.json"), JsonSerializer.Serialize(d));
-		return save;
+		return Player.NewSave(d);
 	}
 
-	static string Pref(string save, string key) => JsonDocument.Parse(File.ReadAllText(Path.Combine(save, "PlayerPrefs.json"))).RootElement.GetProperty(key).ToString();
 
 	static int Lines(string output, string part) => output.Split('\n').Count(l => l.Contains(part));
 
@@ -79,7 +76,7 @@ public class LevelPopupTests
 		Assert.Equal(3, Lines(output, "Clear2Popup/stars["));
 		Assert.Contains("[analytics] startStage Level_2", output);
 		Assert.Contains("clicked OnClickNext on Clear2Popup: scene PlayScene", output);
-		Assert.Contains("\"locked\":false", Pref(save, "A.Episode1.1"));
+		Assert.Contains("\"locked\":false", Player.Pref(save, "A.Episode1.1"));
 	}
 
 	[Fact]
@@ -97,7 +94,7 @@ public class LevelPopupTests
 		string replay = Save("A", 3);
 		Run(replay, Play(4) + "; " + Pop + "; click OnClickClaim; wait 4; click OnClickReplay; wait 4; " + Pop);
 		Assert.Equal(25, Wallet.GetItemCount("coin"));
-		Assert.Contains("\"isGainReward\":true", Pref(replay, "A.Episode1.3"));
+		Assert.Contains("\"isGainReward\":true", Player.Pref(replay, "A.Episode1.3"));
 	}
 
 	[Fact]
@@ -109,7 +106,7 @@ public class LevelPopupTests
 		Assert.Contains("ClearPopup/rewardCoinText \"+50\"", output);
 		Assert.Contains("ClearPopup/coinText \"50\"", output);
 		Assert.Contains("[analytics] startStage Level_21", output);
-		Assert.Contains("\"locked\":false", Pref(save, "B.Episode2"));
+		Assert.Contains("\"locked\":false", Player.Pref(save, "B.Episode2"));
 		Assert.Equal(50, Wallet.GetItemCount("coin"));
 		// level 13 cleared the first time: the reward button's video gives 25 and goes on
 		output = Run(Save("A", 12), Play(13) + "; " + Pop + "; click OnClickReward; wait 4");
@@ -143,7 +140,7 @@ public class LevelPopupTests
 		Assert.Contains("clicked OnClickClose on StorePopup: scene PlayScene, popups [ContinuePopup, FreeCoinsPopup]", output);
 		Assert.Contains("clicked OnClickWatchAndPlay on ContinuePopup: scene PlayScene, popups [ContinuePopup, AlertPopup]", output);
 		Assert.Contains("clicked OnClickNo on ContinuePopup: scene PlayScene, popups [Fail2Popup]", output);
-		Assert.Equal("10", Pref(save, "Wallet_coin"));
+		Assert.Equal("10", Player.Pref(save, "Wallet_coin"));
 	}
 
 	[Fact]
@@ -214,7 +211,7 @@ public class LevelPopupTests
 		Assert.Contains("key Escape: scene PlayScene, popups [SettingPopup]", output);
 		Assert.Equal(2, Lines(output, "startStage Level_5"));
 		Assert.Contains("scene LevelScene", output.Split("OnClickBack")[1]);
-		Assert.Equal("0", Pref(save, "BMSound_BGM"));
+		Assert.Equal("0", Player.Pref(save, "BMSound_BGM"));
 	}
 
 	[Fact]
@@ -225,7 +222,7 @@ public class LevelPopupTests
 		Assert.Contains("popups [Clear2Popup, HavingFunPopup]", output);
 		Assert.Contains("[billing] app store page opened", output);
 		Assert.Contains("clicked OnClickOk on RatePopup: scene PlayScene, popups [Clear2Popup, HavingFunCompletePopup]", output);
-		Assert.Contains("\"isOpendReview\":true", Pref(save, "userdata"));
+		Assert.Contains("\"isOpendReview\":true", Player.Pref(save, "userdata"));
 		output = Run(Save("A", 27), Play(28) + "; " + Pop + "; click OnClickClaim; wait 4; click OnClickMail; click OnClickMail");
 		Assert.Contains("[share] feedback mail opened", output);
 		Assert.Contains("clicked OnClickMail on FeedBackPopup: scene PlayScene, popups [Clear2Popup, HavingFunCompletePopup]", output);

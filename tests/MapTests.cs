@@ -23,13 +23,9 @@ public class MapTests
 		for (int i = 0; i <= cleared; i++)
 			d["A.Episode1." + i] = i < cleared ? "{\"locked\":false,\"isClear\":true,\"starCount\":" + (i == 0 ? 2 : 3) + "}" : "{\"locked\":false}";
 		foreach (var p in prefs) d[p.key] = p.value;
-		string save = Player.NewSave();
-		File.WriteAllText(Path.Combine(save, "PlayerPrefs.json"), System.Text.Json.JsonSerializer.Serialize(d));
-		return save;
+		return Player.NewSave(d);
 	}
 
-	static string Pref(string save, string key) =>
-		System.Text.Json.JsonDocument.Parse(File.ReadAllText(Path.Combine(save, "PlayerPrefs.json"))).RootElement.GetProperty(key).ToString();
 
 	// The player's own start in-process; its objects stay for a look.
 	static void Start(string save)
@@ -82,7 +78,7 @@ public class MapTests
 		Assert.Contains("key Escape: scene LevelScene, popups []", output);
 		Assert.Contains("clicked OnClickClose on ReadyPopup: scene LevelScene, popups []", output);
 		Assert.Contains("scene PlayScene", output);
-		Assert.Contains("\"locked\":false", Pref(save, "A.Episode1.2"));  // the tapped locked level opened
+		Assert.Contains("\"locked\":false", Player.Pref(save, "A.Episode1.2"));  // the tapped locked level opened
 	}
 
 	[Fact]
@@ -102,9 +98,9 @@ public class MapTests
 	{
 		string save = Save(5, ("REWARD", "1,1,0,0,0,0,0"), ("REWARD_TIME", "2000/01/01 10:00:00"));
 		Player.Play("click OnClickClaim; wait 3", save);
-		Assert.Equal("1,1,1,0,0,0,0", Pref(save, "REWARD"));
-		Assert.Equal("40", Pref(save, "Wallet_coin"));
-		Assert.Equal("1", Pref(save, "Wallet_beam"));
+		Assert.Equal("1,1,1,0,0,0,0", Player.Pref(save, "REWARD"));
+		Assert.Equal("40", Player.Pref(save, "Wallet_coin"));
+		Assert.Equal("1", Player.Pref(save, "Wallet_beam"));
 		string output = Player.Play("", Save(5, ("REWARD", "1,1,1,1,1,1,1")));
 		Assert.Contains("started: scene LevelScene, popups []", output);
 	}

@@ -21,15 +21,11 @@ public class PlayTests
 		var d = new Dictionary<string, object> { ["BMTool_UniqueIndex2"] = 0, ["A.Episode1.0"] = "{\"locked\":false,\"isClear\":true}",
 			["HOLLYDAY_YEAR"] = DateTime.Today.Year, ["userdata"] = "{\"isOpendSpecialOffer\":true,\"isOpendHolidayPack\":true}" };
 		foreach (var p in prefs) d[p.key] = p.value;
-		string save = Player.NewSave();
-		File.WriteAllText(Path.Combine(save, "PlayerPrefs.json"), JsonSerializer.Serialize(d));
-		return save;
+		return Player.NewSave(d);
 	}
 
 	static string Level(int n) => $"wait 2; click OnClick LevelScene/scroll/contentContainer/Level{n}; wait 1; click OnClickPlay; wait 4; ";
 
-	static string Pref(string save, string key) =>
-		JsonDocument.Parse(File.ReadAllText(Path.Combine(save, "PlayerPrefs.json"))).RootElement.GetProperty(key).ToString();
 
 	[Fact]
 	public void FirstStartPlaysLevelOneToItsClear()
@@ -45,8 +41,8 @@ public class PlayTests
 		Assert.Contains("PlayScene/remainCount \"9\"", output);
 		Assert.Contains("popups [Clear2Popup]", output);
 		Assert.DoesNotContain("PlayScene/addMove @", output.Substring(output.LastIndexOf("Clear2Popup"))); // hidden at the clear's start
-		Assert.Contains("\"isClear\":true,\"isGainReward\":false,\"starCount\":3", Pref(save, "A.Episode1.0"));
-		Assert.Contains("\"locked\":false", Pref(save, "A.Episode1.1"));
+		Assert.Contains("\"isClear\":true,\"isGainReward\":false,\"starCount\":3", Player.Pref(save, "A.Episode1.0"));
+		Assert.Contains("\"locked\":false", Player.Pref(save, "A.Episode1.1"));
 	}
 
 	[Fact]
@@ -76,7 +72,7 @@ public class PlayTests
 		Assert.Contains("shooter/sprite [booster_bomb]", output);
 		Assert.Contains("GuideArea/guideArea", output);
 		Assert.Equal(1, output.Split('\n').Count(l => l.Contains("Use_Item Fire")));
-		Assert.Equal("0", Pref(save, "Wallet_fire"));
+		Assert.Equal("0", Player.Pref(save, "Wallet_fire"));
 		Assert.Contains("clicked OnClickFire on PlayScene: scene PlayScene, popups [ItemStorePopup]", output);
 	}
 
@@ -86,12 +82,12 @@ public class PlayTests
 		string save = Save();
 		string rainbow = Player.Play(Level(12) + "click Close; wait 1; click Close; wait 1; " + Up, save);
 		Assert.Contains("Use_Item Rainbow Level_12", rainbow);
-		Assert.Equal("2", Pref(save, "Wallet_rainbow")); // the tutorial's two, none used
+		Assert.Equal("2", Player.Pref(save, "Wallet_rainbow")); // the tutorial's two, none used
 		save = Save();
 		string lightning = Player.Play(Level(19) + "click Close; wait 1; click Close; wait 1; " + Up + "; click OnClickLightning; wait 1; show PlayScene/puzzleCtrl/shooterBoard", save);
 		Assert.Contains("Use_Item Lightning Level_19", lightning);
 		Assert.Contains("shooter/sprite [icon_lightning]", lightning.Substring(lightning.LastIndexOf("clicked OnClickLightning")));
-		Assert.Equal("2", Pref(save, "Wallet_lightning"));
+		Assert.Equal("2", Player.Pref(save, "Wallet_lightning"));
 	}
 
 	[Fact]

@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Text.Json;
 using UnityEngine;
 using Xunit;
 
@@ -25,6 +27,18 @@ public static class Player
 		Directory.CreateDirectory(dir);
 		return dir;
 	}
+
+	/// <summary>A new save folder holding these PlayerPrefs.</summary>
+	public static string NewSave(IDictionary<string, object> prefs)
+	{
+		string save = NewSave();
+		File.WriteAllText(Path.Combine(save, "PlayerPrefs.json"), JsonSerializer.Serialize(prefs));
+		return save;
+	}
+
+	/// <summary>A saved PlayerPrefs value, as its JSON text.</summary>
+	public static string Pref(string save, string key) =>
+		JsonDocument.Parse(File.ReadAllText(Path.Combine(save, "PlayerPrefs.json"))).RootElement.GetProperty(key).ToString();
 
 	/// <summary>The player's output for the commands, one a line; a new save folder unless one is given.</summary>
 	public static string Play(string commands, string save = null, int seed = 1, string workDir = null)
