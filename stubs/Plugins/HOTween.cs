@@ -26,6 +26,12 @@ namespace Holoville.HOTween
 	{
 		static readonly List<ABSTweenComponent> tweens = new List<ABSTweenComponent>();
 
+		static HOTween()
+		{
+			Engine.OnFrame += Step;
+			Engine.OnReset += tweens.Clear;
+		}
+
 		public static Tweener To(object p_target, float p_duration, TweenParms p_parms)
 		{
 			var t = new Tweener(p_target, p_duration, p_parms);
@@ -51,10 +57,6 @@ namespace Holoville.HOTween
 
 		internal static void Add(ABSTweenComponent c)
 		{
-			Engine.OnFrame -= Step;
-			Engine.OnFrame += Step;
-			Engine.OnReset -= tweens.Clear;
-			Engine.OnReset += tweens.Clear;
 			if (!tweens.Contains(c)) tweens.Add(c);
 		}
 

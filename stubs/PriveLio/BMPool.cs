@@ -22,11 +22,7 @@ public static class BMPool
 		GameObject go = null;
 		if (free.TryGetValue(itemName, out var stack))
 			while (stack.Count > 0 && !go) go = stack.Pop();
-		if (!go)
-		{
-			go = Make(itemName, type);
-			names[go] = itemName;
-		}
+		if (!go) go = Make(itemName, type);
 		go.transform.SetParent(parent, false);
 		go.SetActive(true);
 		return go;
@@ -36,7 +32,9 @@ public static class BMPool
 	{
 		type = type ?? SceneBuilder.FindType(itemName + "Handler") ?? SceneBuilder.FindType(itemName);
 		if (type == null) prefabs.TryGetValue(itemName, out type);
-		return SceneBuilder.Build(itemName, type);
+		var go = SceneBuilder.Build(itemName, type);
+		names[go] = itemName;
+		return go;
 	}
 
 	public static void Abandon(GameObject obj)
@@ -53,10 +51,6 @@ public static class BMPool
 	{
 		free.TryGetValue(itemName, out var stack);
 		for (int n = stack?.Count ?? 0; n < count; n++)
-		{
-			var go = Make(itemName, null);
-			names[go] = itemName;
-			Abandon(go);
-		}
+			Abandon(Make(itemName, null));
 	}
 }

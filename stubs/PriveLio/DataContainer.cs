@@ -51,7 +51,7 @@ public static class DataContainer<T> where T : class, new()
 			string name = "Episode" + n;
 			var package = new global::Data.Package();
 			package.index = packages.Count;
-			package.levels = JsonConvert.DeserializeObject<global::Data.Level[]>(File.ReadAllText(ResourceFileSystem.PathOf(name + "_package")));
+			package.levels = JsonConvert.DeserializeObject<global::Data.Level[]>(new ResourceFileSystem().Read(name + "_package"));
 			Restore(package.record, postfix + "." + name);
 			for (int i = 0; i < package.levels.Length; i++)
 			{

@@ -7,7 +7,7 @@ using UnityEngine;
 
 public static class Scene
 {
-	class Popup { public string name; public GameObject go; public Action<object> close; }
+	class Popup { public string name; public object param; public GameObject go; public Action<object> close; }
 
 	public static string TransitionName;
 	public static float SceneChangeTime;
@@ -17,18 +17,14 @@ public static class Scene
 	static readonly List<Popup> popups = new List<Popup>();
 	static readonly Queue<Popup> queue = new Queue<Popup>();
 	static readonly List<(float at, Action action)> timers = new List<(float, Action)>();
-	static bool hooked;
 	public static bool IsLocked { get; private set; }
 
 	public static string CurrentScene => scene ? scene.name : null;
 	public static string CurrentOverlay => overlay ? overlay.name : null;
 	public static IEnumerable<string> OpenPopups => popups.Select(p => p.name);
-	public static IEnumerable<string> QueuedPopups => queue.Select(p => p.name);
 
-	static void Hook()
+	static Scene()
 	{
-		if (hooked) return;
-		hooked = true;
 		Engine.OnFrame += Tick;
 		Engine.OnReset += () =>
 		{
@@ -49,7 +45,6 @@ public static class Scene
 
 	static void After(float seconds, Action action)
 	{
-		Hook();
 		timers.Add((Time.time + seconds, action));
 	}
 
@@ -78,23 +73,21 @@ public static class Scene
 	public static void ClearHistory() { }
 
 	public static void ShowPopup(string popupName, object param = null, Action<object> closeParam = null) =>
-		Open(new Popup { name = popupName, close = closeParam }, param);
+		Open(new Popup { name = popupName, param = param, close = closeParam });
 
 	public static void QueuePopup(string popupName, object param = null, Action<object> closeParam = null)
 	{
-		var p = new Popup { name = popupName, close = closeParam };
-		if (popups.Count == 0) Open(p, param);
-		else { queue.Enqueue(p); queuedParams[p] = param; }
+		var p = new Popup { name = popupName, param = param, close = closeParam };
+		if (popups.Count == 0) Open(p);
+		else queue.Enqueue(p);
 	}
-	static readonly Dictionary<Popup, object> queuedParams = new Dictionary<Popup, object>();
 
-	static void Open(Popup p, object param)
+	static void Open(Popup p)
 	{
-		Hook();
 		p.go = SceneBuilder.Build(p.name, SceneBuilder.FindType(p.name + "Handler"));
 		popups.Add(p);
 		var h = Handler<IPopupWnd>(p.go);
-		h.OnEnterPopup(param);
+		h.OnEnterPopup(p.param);
 		h.DoDataExchange();
 		After(0.3f, () => { if (p.go) Engine.Message(p.go.GetComponent<IPopupWnd>() as MonoBehaviour, "OnDidEnterPopup"); });
 	}
@@ -108,11 +101,7 @@ public static class Scene
 		UnityEngine.Object.DestroyImmediate(p.go);
 		p.close?.Invoke(result);
 		if (popups.Count == 0 && queue.Count > 0)
-		{
-			var next = queue.Dequeue();
-			queuedParams.Remove(next, out object param);
-			Open(next, param);
-		}
+			Open(queue.Dequeue());
 	}
 
 	public static bool IsPopupOpen(string popupName) => popups.Any(p => p.name == popupName);

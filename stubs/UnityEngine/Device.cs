@@ -26,7 +26,6 @@ namespace UnityEngine
 		public static bool GetMouseButtonDown(int b) => down[b];
 		public static bool GetMouseButtonUp(int b) => up[b];
 		public static bool GetKey(KeyCode k) => keys.Contains(k) || (k == KeyCode.Mouse0 && held[0]) || (k == KeyCode.Mouse1 && held[1]);
-		public static bool GetKeyDown(KeyCode k) => keys.Contains(k);
 		public static int touchCount => held[0] || held[1] ? 1 : 0;
 		public static Touch GetTouch(int index)
 		{
@@ -62,15 +61,10 @@ namespace UnityEngine
 				new JsonSerializerOptions { Encoder = System.Text.Encodings.Web.JavaScriptEncoder.UnsafeRelaxedJsonEscaping }));
 		}
 		public static bool HasKey(string key) => Values.ContainsKey(key);
-		public static void DeleteKey(string key) => Values.Remove(key);
-		public static void DeleteAll() => Values.Clear();
 		public static void SetInt(string key, int value) => Values[key] = JsonSerializer.SerializeToElement(value);
-		public static void SetFloat(string key, float value) => Values[key] = JsonSerializer.SerializeToElement(value);
 		public static void SetString(string key, string value) => Values[key] = JsonSerializer.SerializeToElement(value);
 		public static int GetInt(string key, int defaultValue = 0) =>
 			Values.TryGetValue(key, out var v) && v.ValueKind == JsonValueKind.Number && v.TryGetInt32(out int i) ? i : defaultValue;
-		public static float GetFloat(string key, float defaultValue = 0) =>
-			Values.TryGetValue(key, out var v) && v.ValueKind == JsonValueKind.Number ? v.GetSingle() : defaultValue;
 		public static string GetString(string key, string defaultValue = "") =>
 			Values.TryGetValue(key, out var v) && v.ValueKind == JsonValueKind.String ? v.GetString() : defaultValue;
 	}
@@ -84,7 +78,6 @@ namespace UnityEngine
 	public class Camera : Behaviour
 	{
 		public float orthographicSize = 5.68f;
-		public bool orthographic = true;
 		public float nearClipPlane = 0.3f;
 		public float aspect => (float)Screen.width / Screen.height;
 		public static Camera main => Object.FindObjectOfType<Camera>();
@@ -93,11 +86,6 @@ namespace UnityEngine
 		{
 			Vector3 c = transform.position;
 			return new Vector3(c.x + (p.x - Screen.width / 2f) * Unit, c.y + (p.y - Screen.height / 2f) * Unit, c.z + p.z);
-		}
-		public Vector3 WorldToScreenPoint(Vector3 w)
-		{
-			Vector3 c = transform.position;
-			return new Vector3((w.x - c.x) / Unit + Screen.width / 2f, (w.y - c.y) / Unit + Screen.height / 2f, w.z - c.z);
 		}
 		public Vector3 ViewportToWorldPoint(Vector3 v) => ScreenToWorldPoint(new Vector3(v.x * Screen.width, v.y * Screen.height, v.z));
 		public Ray ScreenPointToRay(Vector3 p) => new Ray(ScreenToWorldPoint(new Vector3(p.x, p.y, 0)), Vector3.forward);
@@ -134,8 +122,6 @@ namespace UnityEngine
 	public struct AnimatorStateInfo
 	{
 		public float length, normalizedTime;
-		internal string state;
-		public bool IsName(string name) => state == name;
 	}
 
 	/// <summary>Plays a named state of fixed length; normalizedTime grows with game time.</summary>
@@ -146,7 +132,7 @@ namespace UnityEngine
 		float start;
 		public void Play(string stateName) { state = stateName; start = Time.time; }
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) =>
-			new AnimatorStateInfo { state = state, length = StateLength, normalizedTime = (Time.time - start) / StateLength };
+			new AnimatorStateInfo { length = StateLength, normalizedTime = (Time.time - start) / StateLength };
 	}
 
 	/// <summary>Lives for its duration after Play.</summary>

@@ -64,8 +64,6 @@ namespace UnityEngine
 				if (b.isActiveAndEnabled && !b.destroyed) Message(b, "Update");
 			StepCoroutines();
 			OnFrame?.Invoke();
-			foreach (var b in live)
-				if (b.isActiveAndEnabled && !b.destroyed) Message(b, "LateUpdate");
 			endOfFrame = true;
 			StepCoroutines();
 			endOfFrame = false;
@@ -273,7 +271,6 @@ namespace UnityEngine
 		public static float time => Engine.time;
 		public static float realtimeSinceStartup => Engine.time;
 		public static int frameCount => Engine.frameCount;
-		public static float timeScale = 1f;
 	}
 
 	public static class Random

@@ -92,7 +92,6 @@ namespace UnityEngine
 		public T GetComponent<T>() => components.OfType<T>().FirstOrDefault();
 		public T[] GetComponents<T>() => components.OfType<T>().ToArray();
 		public Component GetComponent(Type t) => components.FirstOrDefault(t.IsInstanceOfType);
-		public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false)
 		{
 			var list = new List<T>();
@@ -116,7 +115,6 @@ namespace UnityEngine
 		public string tag { get => gameObject.tag; set => gameObject.tag = value; }
 		public T GetComponent<T>() => gameObject.GetComponent<T>();
 		public Component GetComponent(Type t) => gameObject.GetComponent(t);
-		public T GetComponentInChildren<T>(bool includeInactive = false) => gameObject.GetComponentInChildren<T>(includeInactive);
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) => gameObject.GetComponentsInChildren<T>(includeInactive);
 	}
 
@@ -149,13 +147,6 @@ namespace UnityEngine
 		public void StopCoroutine(IEnumerator routine) => Engine.StopCoroutines(this, c => c.routine == routine);
 		public void StopCoroutine(Coroutine routine) => Engine.StopCoroutines(this, c => c == routine);
 		public void StopCoroutine(string methodName) => Engine.StopCoroutines(this, c => c.methodName == methodName);
-		public void StopAllCoroutines() => Engine.StopCoroutines(this, c => true);
-		public void Invoke(string methodName, float time) => StartCoroutine(Delay(methodName, time));
-		IEnumerator Delay(string methodName, float time)
-		{
-			yield return new WaitForSeconds(time);
-			Engine.Message(this, methodName);
-		}
 	}
 
 	public class Transform : Component, IEnumerable
