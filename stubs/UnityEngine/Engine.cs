@@ -76,12 +76,15 @@ namespace UnityEngine
 		}
 
 		// ---- messages and activation ----
+		static readonly Dictionary<(Type, string, int), MethodInfo> messages = new Dictionary<(Type, string, int), MethodInfo>();
+
 		public static object Message(Object target, string method, params object[] args)
 		{
-			MethodInfo m = null;
-			for (var t = target.GetType(); t != null && m == null; t = t.BaseType)
-				m = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
-					.FirstOrDefault(x => x.Name == method && x.GetParameters().Length == args.Length);
+			var key = (target.GetType(), method, args.Length);
+			if (!messages.TryGetValue(key, out MethodInfo m))
+				for (var t = key.Item1; t != null && m == null; t = t.BaseType)
+					messages[key] = m = t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+						.FirstOrDefault(x => x.Name == method && x.GetParameters().Length == args.Length);
 			if (m == null) return null;
 			try
 			{
