@@ -513,10 +513,6 @@ public class LevelSceneHandler : MonoBehaviour, IGameScene
 						index++;
 					}
 				}
-
-				// The reverse loop leaves index one past the last line it used. Stepping it back
-				// keeps the end-of-map lines below in step with the forward branch.
-				index--;
 			}
 			else
 			{
@@ -560,11 +556,13 @@ public class LevelSceneHandler : MonoBehaviour, IGameScene
 						levelLines[index].transform.localScale = new Vector3(1, 1, 1);
 					}
 				}
+				// index is the top row's line; the end-of-map lines go after it
+				index++;
 			}
 
 			// The last pack gets two more lines, each one padY above the previous, to extend the
-			// path toward the coming-soon marker. This reads levelLines[index - 1], so at least
-			// one line must already exist.
+			// path toward the coming-soon marker. The first goes above the top row's line, which is
+			// levelLines[0] after the reverse build and levelLines[index - 1] after the forward one.
 			if(theme.index == DataContainer<Data.Root>.Data.packages.Length - 1)
 			{
 				for (int i = 0; i < 2; i++)
@@ -575,7 +573,7 @@ public class LevelSceneHandler : MonoBehaviour, IGameScene
 						levelLines.Add(obj);
 					}
 
-					Vector3 linePosEnd = levelLines[index - 1].transform.localPosition;
+					Vector3 linePosEnd = levelLines[i == 0 && direction <= -1 ? 0 : index - 1].transform.localPosition;
 					linePosEnd.y += padY;
 					levelLines[index].transform.localPosition = linePosEnd;
 					levelLines[index].transform.localScale = new Vector3(1, 1, 1);

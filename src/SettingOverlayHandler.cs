@@ -320,6 +320,7 @@ public class SettingOverlayHandler : MonoBehaviour, IUIOverlay, IHandlerBase {
         DataContainer<Data.Root>.Reload();
 
         dataSet.text = string.Format("DataSet : {0}", DataContainer<Data.Root>.GetPostfix());
+        SetStarCount();
         Scene.SendMessage<LevelSceneHandler>("Refresh");
     }
 

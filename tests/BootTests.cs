@@ -33,12 +33,15 @@ public class BootTests
 	}
 
 	[Fact]
-	public void MigrationMultipliesOldCoinsOnceAndResetsTheHolidayFlagsEachYear()
+	public void MigrationClearsPackThreesLevels17And18MultipliesOldCoinsOnceAndResetsTheHolidayFlagsEachYear()
 	{
 		string save = Player.NewSave();
-		WritePrefs(save, "{\"Profile_InstallVersion\":\"1.0.5\",\"Wallet_coin\":10,\"HOLLYDAY_YEAR\":2000,"
+		WritePrefs(save, "{\"Profile_InstallVersion\":\"1.0.2\",\"Wallet_coin\":10,\"HOLLYDAY_YEAR\":2000,\"BMTool_UniqueIndex2\":0,"
+			+ "\"A.Episode1.0\":\"{\\\"locked\\\":false,\\\"isClear\\\":true}\",\"A.Episode3\":\"{\\\"locked\\\":false}\",\"A.Episode3.18\":\"{\\\"locked\\\":false}\","
 			+ "\"userdata\":\"{\\\"isBuyHolidayPack\\\":true,\\\"isOpendHolidayPack\\\":true}\"}");
-		Player.Play("", save);
+		string output = Player.Play("show", save);
+		foreach (var level in new[] { "Level56/star [star_0]", "Level57/star [star_3]", "Level58/star [star_3]" })
+			Assert.Contains(level, output);
 		Player.Play("", save);
 		string prefs = Prefs(save);
 		Assert.Contains("\"Wallet_coin\":100,", prefs);

@@ -26,8 +26,8 @@ public class EditorTests
 		File.WriteAllText(Path.Combine(save, "PlayerPrefs.json"), "{\"BMTool_UniqueIndex2\":0}");
 	}
 
-	// The player in-process in the working folder, EditScene open on Episode1; its objects stay for a look.
-	string Run(string commands) => Player.PlayHere("scene EditScene; set " + Cond + " packageName Episode1; " + commands, save, dir);
+	// The player in-process in the working folder, EditScene open on its scene's level (Episode1's level 1); its objects stay for a look.
+	string Run(string commands) => Player.PlayHere("scene EditScene; " + commands, save, dir);
 
 	string Text(string set = "A", string pack = "Episode1") => File.ReadAllText(Path.Combine(dir, "Assets/Data/text", set, pack + "_package.txt"));
 	Level[] Levels(string set = "A", string pack = "Episode1") => JsonReader.Deserialize<Level[]>(Text(set, pack));
@@ -46,7 +46,7 @@ public class EditorTests
 	public void LoadShowsTheLevelAndItsConditionsAndIgnoresAnIndexPastTheEnd()
 	{
 		var level = Levels()[0];
-		string output = Run("call " + Cond + " LoadLevel 1; show; call " + Cond + " LoadLevel 21; show");
+		string output = Run("show; call " + Cond + " LoadLevel 21; show");
 		Assert.Equal(new[] { level.bubbles.Length, level.bubbles.Length }, Boards(output));
 		var c = Conditions;
 		Assert.Equal(level.boardCondition.moveCount, c.move);
@@ -60,7 +60,7 @@ public class EditorTests
 	public void PaintPlacesTwoColoursAndTypesErasesAndClearsAndTheGameReadsTheSavedLevel()
 	{
 		// level 1: red at 3-5, blue at 6-8 of row 0; green on red makes 10, green on blue 21, a third colour nothing
-		string output = Run("call " + Cond + " LoadLevel 1; click OnClickGreen; press " + Cell(3, 0) + "; release; press " + Cell(6, 0)
+		string output = Run("click OnClickGreen; press " + Cell(3, 0) + "; release; press " + Cell(6, 0)
 			+ "; release; click OnClickOrange; press " + Cell(3, 0) + "; release; click OnClickIce; press " + Cell(0, 1)
 			+ "; release; click OnClickWood2; press " + Cell(1, 2) + "; release; press " + Cell(8, 0) + " right; release; set "
 			+ Cond + " color Red,Green,Blue; call " + Cond + " SaveLevel 0; click OnClickClear; show");
@@ -87,7 +87,7 @@ public class EditorTests
 		Assert.Equal(b[19], levels[20].bubbles.Length);
 
 		// a new pack: the first save appends; deleting its only level leaves an empty pack and board
-		output = Run("set " + Cond + " packageName Episode9; call " + Cond + " LoadLevel 1; click OnClickBlue; press " + Cell(5, 0)
+		output = Run("set " + Cond + " packageName Episode9; call " + Cond + " LoadLevel 1; click OnClickClear; click OnClickBlue; press " + Cell(5, 0)
 			+ "; release; call " + Cond + " SaveLevel 0; show; call " + Cond + " DeleteLevel 0; show");
 		Assert.Equal(new[] { 1, 0 }, Boards(output));
 		Assert.Empty(Levels("A", "Episode9"));
@@ -97,13 +97,13 @@ public class EditorTests
 	public void SaveRefusesAnEmptyBoardOrAColourOutsideTheLevelsAndRecomputesStarOne()
 	{
 		string before = Text();
-		string output = Run("call " + Cond + " LoadLevel 1; click OnClickClear; call " + Cond + " SaveLevel 0; call " + Cond
+		string output = Run("click OnClickClear; call " + Cond + " SaveLevel 0; call " + Cond
 			+ " LoadLevel 1; set " + Cond + " color Red; call " + Cond + " SaveLevel 0");
 		Assert.Contains("[alert] 보드: 보드에 버블이 존재하지 않음.", output);
 		Assert.Contains("[alert] 존재하지 않음: 보드에 Blue 컬러가 존재.", output);
 		Assert.Equal(before, Text());
 
-		Run("call " + Cond + " LoadLevel 1; set " + Cond + " starCount 5,6,7; call " + Cond + " SaveLevel 0");
+		Run("set " + Cond + " starCount 5,6,7; call " + Cond + " SaveLevel 0");
 		Assert.Equal(new[] { 60, 6, 7 }, Levels()[0].boardCondition.starScore);
 	}
 
@@ -120,7 +120,7 @@ public class EditorTests
 	public void DataSetSwitchEditsSetBAndEscapeOpensTheMap()
 	{
 		string a = Text();
-		string output = Run("call " + Cond + " LoadLevel 1; click OnClickDataSet; show; set " + Cond + " move 44; call " + Cond
+		string output = Run("click OnClickDataSet; show; set " + Cond + " move 44; call " + Cond
 			+ " SaveLevel 0; key Escape; answer yes; wait 2");
 		Assert.Contains("EditScene/dataSet \"DataSet : B\"", output);
 		Assert.Equal(44, Levels("B")[0].boardCondition.moveCount);

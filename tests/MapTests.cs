@@ -49,7 +49,7 @@ public class MapTests
 	[Fact]
 	public void MapShowsTheLevelsAndOverlayWithTheCurrentLevelInViewAndScrolls()
 	{
-		string output = Player.Play("show; click OnClick " + Map + "Level36; key Escape; scene LevelScene; show; set LevelScene/scroll Value 0.1; show", Save(1));
+		string output = Player.Play("show; click OnClick " + Map + "Level36; key Escape; scene LevelScene; show; wait 1; set LevelScene/scroll Value 0.1; show", Save(1));
 		var shows = output.Split("\nscene LevelScene, popups [").Skip(1).ToArray();
 		Assert.Contains(Map + "Level1/number \"1\"", shows[0]);
 		Assert.Contains(Map + "Level1/star [star_2]", shows[0]);
@@ -197,10 +197,27 @@ public class MapTests
 	[Fact]
 	public void PrivacyNoticeIsOfferedInTheEU()
 	{
-		Start(Save(1));
-		BMGDPR.InEU = true;
-		Engine.Message(Handler<SettingOverlayHandler>(), "OnClickSetting");
-		Assert.True(Handler<SettingPopupHandler>().privacypolicy.activeSelf);
+		foreach (var (lang, eu) in new[] { ("de_DE.UTF-8", true), ("en_US.UTF-8", false) })
+		{
+			string output = Player.Play("click OnClickSetting; show SettingPopup; click OnClickPrivacyPolice", Save(1, OffersSeen), lang: lang);
+			Assert.Equal(eu, output.Contains("SettingPopup/privacypolicy @"));
+			Assert.Contains("[share] privacy policy shown", output);
+		}
+	}
+
+	[Fact]
+	public void APaidCoinPackIsGrantedOnceAndTheFirstPurchaseIsLoggedOnce()
+	{
+		StoreService.TestPaid = true;  // the billing stand-in's switch, for this test only
+		try
+		{
+			string buy = "click OnClickStore; click OnClickCoin StorePopup/coin15/button; wait 2; click OnClickClose; ";
+			string output = Player.PlayHere(buy + buy, Save(1, OffersSeen));
+			Assert.Equal(300, PriveLio.Wallet.GetItemCount("coin"));
+			Assert.Single(System.Text.RegularExpressions.Regex.Matches(output, "logEvent FirstBuyIAP"));
+			Assert.DoesNotContain("[assert]", output);
+		}
+		finally { StoreService.TestPaid = false; }
 	}
 
 	[Fact]
@@ -209,11 +226,11 @@ public class MapTests
 		string later = DateTime.Now.AddDays(2).ToString("yyyy/MM/dd HH:mm:ss");
 		var prefs = new (string, object)[] { ("REWARD_TIME", Now), ("SPIN_REWARD_TIME", later), ("HOLLYDAY_YEAR", DateTime.Today.Year) };
 		string user = "\"isOpendSpecialOffer\":true,\"specialOfferImpressionTime\":\"" + later + "\",\"isOpendHolidayPack\":true";
-		string output = Player.Play("", Save(1, prefs.Append(("userdata", "{" + user + "}")).ToArray()));
+		string output = Player.Play("pause on", Save(1, prefs.Append(("userdata", "{" + user + "}")).ToArray()));
 		foreach (var alarm in new[] { "DailyAlarm0", "DailyAlarm30", "DailyRewardAlarm", "SpinAlarm", "SpecialOfferAlarm1", "SpecialOfferAlarm2" })
 			Assert.Contains("[alarm] " + alarm + " at", output);
 		Assert.Equal(DateTime.Today < new DateTime(DateTime.Today.Year, 12, 25), output.Contains("[alarm] HolidayPackAlarm1 at"));
-		output = Player.Play("", Save(1, prefs.Append(("userdata", "{" + user + ",\"notice\":false}")).ToArray()));
+		output = Player.Play("pause on", Save(1, prefs.Append(("userdata", "{" + user + ",\"notice\":false}")).ToArray()));
 		Assert.DoesNotContain(" at ", output.Substring(output.IndexOf("[alarm] all removed")));
 	}
 

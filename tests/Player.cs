@@ -40,8 +40,9 @@ public static class Player
 	public static string Pref(string save, string key) =>
 		JsonDocument.Parse(File.ReadAllText(Path.Combine(save, "PlayerPrefs.json"))).RootElement.GetProperty(key).ToString();
 
-	/// <summary>The player's output for the commands, one a line; a new save folder unless one is given.</summary>
-	public static string Play(string commands, string save = null, int seed = 1, string workDir = null)
+	/// <summary>The player's output for the commands, one a line; a new save folder unless one is given; the device's
+	/// language and region from lang (e.g. de_DE.UTF-8).</summary>
+	public static string Play(string commands, string save = null, int seed = 1, string workDir = null, string lang = null)
 	{
 		var info = new ProcessStartInfo("dotnet", $"\"{typeof(Program).Assembly.Location}\" --seed {seed} --save \"{save ?? NewSave()}\"")
 		{
@@ -50,6 +51,7 @@ public static class Player
 			RedirectStandardOutput = true,
 			UseShellExecute = false,
 		};
+		if (lang != null) info.Environment["LC_ALL"] = lang;
 		using var p = Process.Start(info);
 		p.StandardInput.Write(commands.Replace("; ", "\n").Replace(";", "\n") + "\nquit\n");
 		p.StandardInput.Close();

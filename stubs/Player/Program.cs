@@ -14,19 +14,22 @@ public static class Program
 	{
 		Engine.Seed = 0;
 		Engine.SaveDir = "save";
-		for (int i = 0; i + 1 < args.Length; i += 2)
+		bool cheat = false;
+		for (int i = 0; i < args.Length; i++)
 		{
-			if (args[i] == "--seed") Engine.Seed = int.Parse(args[i + 1]);
-			else if (args[i] == "--save") Engine.SaveDir = args[i + 1];
+			if (args[i] == "--seed") Engine.Seed = int.Parse(args[++i]);
+			else if (args[i] == "--save") Engine.SaveDir = args[++i];
+			else if (args[i] == "--cheat") cheat = true;
 		}
-		Run(Console.In);
+		Run(Console.In, cheat);
 		return 0;
 	}
 
-	/// <summary>Boots the game and runs the commands; returns at `quit` or the end of input.</summary>
-	public static void Run(TextReader input)
+	/// <summary>Boots the game (a development build with cheat) and runs the commands; returns at `quit` or the end of input.</summary>
+	public static void Run(TextReader input, bool cheat = false)
 	{
 		Engine.Reset();
+		PriveLio.Profile.IsEnableCheat = cheat;
 		SceneBuilder.Build("Director", SceneBuilder.FindType("Director"), SceneBuilder.FindType("TextMeshEx"));
 		Engine.Run(1f);
 		Engine.Log("started: " + State());
@@ -82,6 +85,10 @@ public static class Program
 				PriveLio.Platform.Answer(Arg(1) == "yes");
 				Engine.Frame();
 				return "answered " + Arg(1) + ": " + State();
+			case "pause":
+				SendAll("OnApplicationPause", Arg(1) == "on");
+				Engine.Frame();
+				return "pause " + Arg(1) + ": " + State();
 			case "net":
 				Engine.Online = Arg(1) == "on";
 				return "net " + Arg(1);
@@ -96,10 +103,16 @@ public static class Program
 
 	static void Quit()
 	{
-		foreach (var b in Engine.AllObjects().SelectMany(g => g.GetComponents<MonoBehaviour>()).ToList())
-			Engine.Message(b, "OnApplicationQuit");
+		SendAll("OnApplicationQuit");
 		PlayerPrefs.Save();
 		Engine.Log("quit");
+	}
+
+	/// <summary>What the phone sends every live script when the app goes to the background or quits.</summary>
+	static void SendAll(string method, params object[] args)
+	{
+		foreach (var b in Engine.AllObjects().SelectMany(g => g.GetComponents<MonoBehaviour>()).ToList())
+			Engine.Message(b, method, args);
 	}
 
 	static string State() => "scene " + (Scene.CurrentScene ?? "-") + ", popups [" + string.Join(", ", Scene.OpenPopups)

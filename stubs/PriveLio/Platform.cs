@@ -7,7 +7,7 @@ namespace PriveLio
 {
 	public static class Platform
 	{
-		static readonly Queue<(bool hasCancel, Action<bool> callback)> pending = new Queue<(bool, Action<bool>)>();
+		static readonly Stack<(bool hasCancel, Action<bool> callback)> pending = new Stack<(bool, Action<bool>)>();
 		static Platform() { Engine.OnReset += () => pending.Clear(); }
 
 		public static void Init() { }
@@ -15,10 +15,10 @@ namespace PriveLio
 		public static void SystemAlert(string title, string message, string okText, string cancelText, Action<bool> callback)
 		{
 			Engine.Log("[alert] " + title + ": " + message + " [" + okText + (cancelText == null ? "" : "/" + cancelText) + "]");
-			pending.Enqueue((cancelText != null, callback));
+			pending.Push((cancelText != null, callback));
 		}
 
-		// Answers the oldest open alert; one without a cancel button can only be confirmed.
+		// Answers the newest open alert, which covers the others; one without a cancel button can only be confirmed.
 		public static void Answer(bool yes)
 		{
 			if (pending.Count == 0)
@@ -26,7 +26,7 @@ namespace PriveLio
 				Engine.Log("[alert] no alert open");
 				return;
 			}
-			var alert = pending.Dequeue();
+			var alert = pending.Pop();
 			if (alert.callback != null)
 				alert.callback(yes || !alert.hasCancel);
 		}

@@ -6,8 +6,7 @@ namespace PriveLio
 	public static class Profile
 	{
 		public const string AppVersion = "1.1.0";
-		public static bool IsEnableCheat;
-		static Profile() { Engine.OnReset += () => IsEnableCheat = false; }
+		public static bool IsEnableCheat; // a development build: the player's --cheat
 
 		public static string InstallVersion
 		{

@@ -28,6 +28,7 @@ public static class SceneValues
 				break;
 			case EditLevelConditions e: // EditSceneHandler.cs:454 reads fixedBubble.Length; Unity's serializer holds an empty array, never null
 				e.fixedBubble = new BubbleColor[0];
+				e.packageName = "Episode1"; e.levelIndex = 1; // EditSceneHandler.cs:53 loads the scene's level, which installs the file system (:92)
 				break;
 			case LuckySpinPopupHandler p: // LuckySpinPopupHandler.cs:280, 578, 619: the close button's collider
 				p.closeBtn.AddComponent<BoxCollider>();

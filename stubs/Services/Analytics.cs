@@ -93,10 +93,10 @@ public static class BMTerms
 
 public static class BMGDPR
 {
-	// The device's region setting; a test may set it.
-	public static bool InEU;
-	static BMGDPR() { Engine.OnReset += () => InEU = false; }
-	public static bool IsEU() { return InEU; }
+	static readonly string[] EU = { "AT", "BE", "BG", "HR", "CY", "CZ", "DK", "EE", "FI", "FR", "DE", "GR", "HU", "IE",
+		"IT", "LV", "LT", "LU", "MT", "NL", "PL", "PT", "RO", "SK", "SI", "ES", "SE" };
+	// The device's region setting: the process's culture (LANG=de_DE.UTF-8 is in the EU)
+	public static bool IsEU() { return Array.IndexOf(EU, System.Globalization.RegionInfo.CurrentRegion.TwoLetterISORegionName) >= 0; }
 }
 
 public static class NativeInterface

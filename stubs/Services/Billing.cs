@@ -59,9 +59,8 @@ namespace PriveLio.Store
 
 public static class StoreService
 {
-	// Only a test may set this; then a purchase is paid.
+	// Only a test may set this (and sets it back); then a purchase is paid.
 	public static bool TestPaid;
-	static StoreService() { Engine.OnReset += () => TestPaid = false; }
 
 	public static void ProcessBuyItem(ShopItem item, Action<bool> callback)
 	{

@@ -147,13 +147,17 @@ namespace UnityEngine
 	}
 
 	public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
-	public enum SystemLanguage { English, Korean }
+	public enum SystemLanguage { English, Korean, Unknown }
 
 	public static class Application
 	{
 		public static NetworkReachability internetReachability =>
 			Engine.Online ? NetworkReachability.ReachableViaLocalAreaNetwork : NetworkReachability.NotReachable;
-		public static SystemLanguage systemLanguage = SystemLanguage.English;
+		// the phone's language setting: the process's culture (LANG)
+		public static SystemLanguage systemLanguage => System.Globalization.CultureInfo.CurrentCulture.TwoLetterISOLanguageName switch
+		{
+			"ko" => SystemLanguage.Korean, "en" => SystemLanguage.English, _ => SystemLanguage.Unknown
+		};
 		public static int targetFrameRate;
 		public static void Quit() { Engine.Log("[app] quit"); Engine.QuitRequested = true; }
 	}
