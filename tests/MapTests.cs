@@ -227,6 +227,7 @@ public class MapTests
 		var prefs = new (string, object)[] { ("REWARD_TIME", Now), ("SPIN_REWARD_TIME", later), ("HOLLYDAY_YEAR", DateTime.Today.Year) };
 		string user = "\"isOpendSpecialOffer\":true,\"specialOfferImpressionTime\":\"" + later + "\",\"isOpendHolidayPack\":true";
 		string output = Player.Play("pause on", Save(1, prefs.Append(("userdata", "{" + user + "}")).ToArray()));
+		output = output.Remove(output.IndexOf("\npause on:"));  // what the pause registered, before the quit does it again
 		foreach (var alarm in new[] { "DailyAlarm0", "DailyAlarm30", "DailyRewardAlarm", "SpinAlarm", "SpecialOfferAlarm1", "SpecialOfferAlarm2" })
 			Assert.Contains("[alarm] " + alarm + " at", output);
 		Assert.Equal(DateTime.Today < new DateTime(DateTime.Today.Year, 12, 25), output.Contains("[alarm] HolidayPackAlarm1 at"));
