@@ -116,14 +116,12 @@ public class DailyPopupHandler : MonoBehaviour, IPopupWnd
         today = -1;
         for(int i=0; i<7; ++i)
         {
-            // The first unclaimed day becomes today and is marked claimed and saved right away,
-            // before Claim is pressed. Leaving the popup then gives up that day's reward.
+            // The first unclaimed day becomes today. It is marked claimed and saved when its reward
+            // is granted.
             if(today == -1 && dailyRewardInfo[i] == "0")
             {
                 today = i;
                 daily[i].SetUI(0);
-                dailyRewardInfo[i] = "1";
-                SetDailyReward();
                 daily[i].transform.localScale = new Vector3(1.1f, 1.1f, 1.1f);
             }
             else if(dailyRewardInfo[i] == "0")
@@ -231,6 +229,8 @@ public class DailyPopupHandler : MonoBehaviour, IPopupWnd
     {
         daily[today].GetReward();
         RewardItem(today);
+        dailyRewardInfo[today] = "1";
+        SetDailyReward();
 
         coinsRoot.transform.position = daily[today].item.transform.position;
 

@@ -134,12 +134,12 @@ public class Director : SingletonMonoBehaviour<Director>
 		// The UTC first-run time is stored once; later launches send day-1 and day-2 retention
 		// events from it. Whole days are truncated, so 47 hours counts as day 1.
 		if(BMPlatform.isFirstRun) {
-			PlayerPrefs.SetString ("first_run_time", DateTime.UtcNow.ToString ());
+			PlayerPrefs.SetString ("first_run_time", DateTime.UtcNow.ToString (System.Globalization.CultureInfo.InvariantCulture));
 			PlayerPrefs.Save ();
 		} else {
 			var first_run_time = PlayerPrefs.GetString ("first_run_time", string.Empty);
 			if (!string.IsNullOrEmpty (first_run_time)) {
-				var firstRunTime = DateTime.Parse (first_run_time);
+				var firstRunTime = DateTime.Parse (first_run_time, System.Globalization.CultureInfo.InvariantCulture);
 				var currentTime = DateTime.UtcNow;
 				var intervalDays = (int)(currentTime - firstRunTime).TotalDays;
 				if (intervalDays == 1)

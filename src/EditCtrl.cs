@@ -20,15 +20,14 @@ public class EditCtrl : MonoBehaviour
         if (Input.GetKey(KeyCode.Mouse0))
         {
             var mousePosition = Vector3.zero;// 초기화
-            // Reads touch 0 while a mouse key is held, so this expects at least one active touch.
-            mousePosition = Input.GetTouch(0).position;
+            mousePosition = Input.mousePosition;
 
             OnMouseLeftDrag(mousePosition);
         }
         else if (Input.GetKey(KeyCode.Mouse1))
         {
             var mousePosition = Vector3.zero;// 초기화
-            mousePosition = Input.GetTouch(0).position;
+            mousePosition = Input.mousePosition;
 
             OnMouseRightDrag(mousePosition);
         }

@@ -61,6 +61,7 @@ public class JellyButtonTween : tk2dUIBaseItemControl
             }
         }
         internalTweenInProgress = false;
+        isTweeningUp = true;
         // Snaps back to rest scale so a tween cut short when the object was disabled does not
         // leave the button stuck.
         SetUpScale();
@@ -123,7 +124,7 @@ public class JellyButtonTween : tk2dUIBaseItemControl
             }
             else
             {
-                SetDownScale();
+                SetUpScale();
             }
         }
         else

@@ -532,6 +532,7 @@ public class LuckySpinPopupHandler : MonoBehaviour, IPopupWnd
             DWATTHelper.logEvent("RewardAds", "LuckySpin4Hour", "Hide");
         }
 
+        StopCoroutine("CoStartTimer");
         StartCoroutine("CoStartTimer");
     }
 

@@ -1075,10 +1075,9 @@ public class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
 
 	private bool AnimatorIsPlaying(Animator animator)
 	{
-		// normalizedTime counts completed loops plus the fraction of the current one, and length
-		// is in seconds. The comparison mixes the two units, so when playback counts as finished
-		// depends on the clip's length.
-		return animator.GetCurrentAnimatorStateInfo(0).length > animator.GetCurrentAnimatorStateInfo(0).normalizedTime;
+		// normalizedTime counts completed loops plus the fraction of the current one, so playback
+		// counts as finished once the first loop is complete, whatever the clip's length.
+		return 1 > animator.GetCurrentAnimatorStateInfo(0).normalizedTime;
 	}
 
 	private void DwattStart()

@@ -2457,12 +2457,12 @@ public class PuzzleCtrl : MonoBehaviour
     }
 
     /// <summary>
-    /// The animator counts as playing while the current state's normalizedTime is below its clip
-    /// length.
+    /// The animator counts as playing while the current state's normalizedTime is below 1, that
+    /// is until its clip has played once.
     /// </summary>
     bool AnimatorIsPlaying(Animator animator)
     {
-        return animator.GetCurrentAnimatorStateInfo(0).length > animator.GetCurrentAnimatorStateInfo(0).normalizedTime;
+        return 1 > animator.GetCurrentAnimatorStateInfo(0).normalizedTime;
     }
 
     /// <summary>
@@ -3374,7 +3374,7 @@ public class PuzzleCtrl : MonoBehaviour
         List<Point> guideAreaPoints = new List<Point>();
         if (item.t == (int)BubbleType.Lightning)
         {
-            for (int i = -1; i < Coordinate.width; i++)
+            for (int i = 0; i < Coordinate.width; i++)
             {
                 guideAreaPoints.Add(new Point(i, point.y));
             }

@@ -210,7 +210,7 @@ public class TutorialPopupHandler : MonoBehaviour,IPopupWnd,IHandlerBase
         else if (direction.Equals(ArrowDirection.RightUp))
             arrow.transform.eulerAngles = new Vector3(0, 0, 315);
         else if (direction.Equals(ArrowDirection.RightDown))
-            arrow.transform.eulerAngles = new Vector3(0, 0, 215);
+            arrow.transform.eulerAngles = new Vector3(0, 0, 225);
         else if(direction.Equals(ArrowDirection.Left))
             arrow.transform.eulerAngles = new Vector3(0, 0, 90);
 

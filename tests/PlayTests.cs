@@ -266,4 +266,17 @@ public class PlayTests
 		Assert.False(PC.hasFireBubble || PC.hasBeamBubble);
 		Assert.Equal(1, Wallet.GetItemCount("fire") * Wallet.GetItemCount("beam")); // none taken from the wallet
 	}
+
+	[Fact]
+	public void TheTenMovesWarningHidesWhenItsClipEnds()
+	{
+		Board("press 320 900; move 320 960; release", 11, new[] { 0 }, new[] { 0 }, Anchor);
+		var warning = Scene.Handlers().OfType<PlaySceneHandler>().First().moveLeftAnimator;
+		warning.length = 0.5f;
+		while (PC.RemainCount > 10) Engine.Frame();
+		Engine.Run(0.4f);
+		Assert.True(warning.gameObject.activeSelf);
+		Engine.Run(0.2f);
+		Assert.False(warning.gameObject.activeSelf);
+	}
 }

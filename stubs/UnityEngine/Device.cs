@@ -9,12 +9,6 @@ namespace UnityEngine
 {
 	public enum KeyCode { None, Escape, UpArrow, DownArrow, LeftArrow, RightArrow, Mouse0, Mouse1 }
 
-	public struct Touch
-	{
-		public Vector2 position;
-		public int fingerId;
-	}
-
 	public static class Input
 	{
 		static readonly bool[] held = new bool[2], down = new bool[2], up = new bool[2];
@@ -26,12 +20,6 @@ namespace UnityEngine
 		public static bool GetMouseButtonDown(int b) => down[b];
 		public static bool GetMouseButtonUp(int b) => up[b];
 		public static bool GetKey(KeyCode k) => keys.Contains(k) || (k == KeyCode.Mouse0 && held[0]) || (k == KeyCode.Mouse1 && held[1]);
-		public static int touchCount => held[0] || held[1] ? 1 : 0;
-		public static Touch GetTouch(int index)
-		{
-			if (index >= touchCount) throw new ArgumentException("Index out of bounds.");
-			return new Touch { position = mousePosition };
-		}
 
 		// the player's finger: press, move, release, and keys held for one frame
 		public static void Press(float x, float y, int button) { mousePosition = new Vector3(x, y, 0); held[button] = down[button] = true; }
@@ -124,15 +112,15 @@ namespace UnityEngine
 		public float length, normalizedTime;
 	}
 
-	/// <summary>Plays a named state of fixed length; normalizedTime grows with game time.</summary>
+	/// <summary>Plays a named state of its clip's length; normalizedTime grows with game time.</summary>
 	public class Animator : Behaviour
 	{
-		public const float StateLength = 1f;
+		public float length = 1f; // the clip's length in seconds, as its scene file would give it
 		string state;
 		float start;
 		public void Play(string stateName) { state = stateName; start = Time.time; }
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) =>
-			new AnimatorStateInfo { length = StateLength, normalizedTime = (Time.time - start) / StateLength };
+			new AnimatorStateInfo { length = length, normalizedTime = (Time.time - start) / length };
 	}
 
 	/// <summary>Lives for its duration after Play.</summary>
