@@ -109,18 +109,17 @@ namespace UnityEngine
 
 	public struct AnimatorStateInfo
 	{
-		public float length, normalizedTime;
+		public float normalizedTime;
 	}
 
 	/// <summary>Plays a named state of its clip's length; normalizedTime grows with game time.</summary>
 	public class Animator : Behaviour
 	{
 		public float length = 1f; // the clip's length in seconds, as its scene file would give it
-		string state;
 		float start;
-		public void Play(string stateName) { state = stateName; start = Time.time; }
+		public void Play(string stateName) { start = Time.time; }
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) =>
-			new AnimatorStateInfo { length = length, normalizedTime = (Time.time - start) / length };
+			new AnimatorStateInfo { normalizedTime = (Time.time - start) / length };
 	}
 
 	/// <summary>Lives for its duration after Play.</summary>
