@@ -6,7 +6,7 @@ using JsonFx.Json;
 using UnityEngine;
 using Xunit;
 
-// The level editor (issue 7): EditScene opened as the Unity editor does, its inspector's `set` and `call`,
+// The level editor: EditScene opened as the Unity editor does, its inspector's `set` and `call`,
 // in a working folder with a copy of Assets/ (the editor writes there) and a save of set A.
 public class EditorTests
 {

@@ -7,7 +7,7 @@ using PriveLio;
 using UnityEngine;
 using Xunit;
 
-// The popups of a level (issue 5): clear, continue, fail, more moves, item store, pause, review prompt.
+// The popups of a level: clear, continue, fail, more moves, item store, pause, review prompt.
 // Most tests play a set of easy levels (three red bubbles, one colour, 12 moves), written as the editor
 // writes them: one shot at the group pops it and clears the level, a shot at the right wall misses.
 public class LevelPopupTests

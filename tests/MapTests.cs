@@ -6,7 +6,7 @@ using PriveLio;
 using UnityEngine;
 using Xunit;
 
-// The level map and its overlay and popups (issue 6): a save with level 1 cleared starts on the map.
+// The level map and its overlay and popups: a save with level 1 cleared starts on the map.
 public class MapTests
 {
 	const string Map = "LevelScene/scroll/contentContainer/";

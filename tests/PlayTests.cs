@@ -7,7 +7,7 @@ using PriveLio;
 using UnityEngine;
 using Xunit;
 
-// Playing a level (issue 4). The jobs run the player on the shipped levels; the rules run the player's own
+// Playing a level. The jobs run the player on the shipped levels; the rules run the player's own
 // start in-process on a one-level pack written for the rule, shooting red straight up into cell (5, 0).
 public class PlayTests
 {

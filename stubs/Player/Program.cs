@@ -1,5 +1,5 @@
 // Stand-in for the host (the Unity player): creates what the boot scene holds, runs frames and reads one
-// command a line from standard input (DESIGN.md "The player").
+// command a line from standard input; the README lists the commands.
 using System;
 using System.Collections;
 using System.Globalization;

@@ -1,5 +1,5 @@
 // Stand-in for Unity's scene and prefab files: builds a named object with its component and fills the
-// fields the scene would fill with new child objects (DESIGN.md "Scenes without scene files").
+// fields the scene would fill with new child objects.
 using System;
 using System.Collections;
 using System.Collections.Generic;

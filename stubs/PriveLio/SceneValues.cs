@@ -1,4 +1,4 @@
-// Stand-in for the values that only Unity's scene and prefab files hold: the short table of DESIGN.md,
+// Stand-in for the values that only Unity's scene and prefab files hold: a short table,
 // an entry a line, each naming the code line that needs it.
 using UnityEngine;
 
