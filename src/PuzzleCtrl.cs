@@ -573,17 +573,17 @@ public class PuzzleCtrl : MonoBehaviour
             // 게임 시작 시
             // first shooter setting
 
-            Data.Bubble _channelData = new Data.Bubble();
+            Data.Bubble bubbleData = new Data.Bubble();
             // The level's scripted startColor list is used in order first. Only colours drawn at
             // random are recorded in colorList for the repeat check.
             if (currentLevel.boardCondition.startColor != null && shooterBubbleCreateCount < currentLevel.boardCondition.startColor.Length)
             {
-                _channelData.c = currentLevel.boardCondition.startColor[shooterBubbleCreateCount++];
+                bubbleData.c = currentLevel.boardCondition.startColor[shooterBubbleCreateCount++];
             }
             else
             {
-                _channelData.c = colors[UnityEngine.Random.Range(0, colors.Count)];
-                colorList.Add(_channelData.c);
+                bubbleData.c = colors[UnityEngine.Random.Range(0, colors.Count)];
+                colorList.Add(bubbleData.c);
                 // colorList keeps only the last two random colours.
                 if (colorList.Count > 2)
                 {
@@ -595,7 +595,7 @@ public class PuzzleCtrl : MonoBehaviour
             shooter.transform.position = currentPosition.transform.position;
             shooter.transform.localScale = Vector3.one * Coordinate.sizeX;
             shooter.name = "shooter";
-            shooter.SetData(_channelData, BubbleState.Stay);
+            shooter.SetData(bubbleData, BubbleState.Stay);
         }
         else
         {
@@ -616,13 +616,13 @@ public class PuzzleCtrl : MonoBehaviour
                     }
                 }));
 
-                Vector3[] parth = new Vector3[3];
+                Vector3[] path = new Vector3[3];
 
-                parth[0] = nextPosition.transform.position;
-                parth[2] = currentPosition.transform.position;
-                parth[2].z = shooter.transform.position.z;
-                parth[1] = (parth[0] + parth[2]) * 0.5f + new Vector3(0.2f, 0.2f, 0);
-                seq.Insert(0, HOTween.To(shooter.gameObject.transform, 0.3f, new TweenParms().Prop("position", new PlugVector3Path(parth, PathType.Curved))));
+                path[0] = nextPosition.transform.position;
+                path[2] = currentPosition.transform.position;
+                path[2].z = shooter.transform.position.z;
+                path[1] = (path[0] + path[2]) * 0.5f + new Vector3(0.2f, 0.2f, 0);
+                seq.Insert(0, HOTween.To(shooter.gameObject.transform, 0.3f, new TweenParms().Prop("position", new PlugVector3Path(path, PathType.Curved))));
                 seq.Insert(0, HOTween.To(shooter.gameObject.transform, 0.3f, "localScale", Vector3.one * Coordinate.sizeX));
 
                 seq.Play();
@@ -657,12 +657,12 @@ public class PuzzleCtrl : MonoBehaviour
                 nextShooter.transform.position = nextPosition.transform.position;
             }));
 
-            Vector3[] parth = new Vector3[3];
+            Vector3[] path = new Vector3[3];
 
-            parth[0] = thirdPosition.transform.position;
-            parth[2] = nextPosition.transform.position;
-            parth[1] = (parth[0] + parth[2]) * 0.5f + new Vector3(0.05f, -0.05f, 0);
-            seq.Insert(0, HOTween.To(nextShooter.gameObject.transform, 0.3f, new TweenParms().Prop("position", new PlugVector3Path(parth, PathType.Curved))));
+            path[0] = thirdPosition.transform.position;
+            path[2] = nextPosition.transform.position;
+            path[1] = (path[0] + path[2]) * 0.5f + new Vector3(0.05f, -0.05f, 0);
+            seq.Insert(0, HOTween.To(nextShooter.gameObject.transform, 0.3f, new TweenParms().Prop("position", new PlugVector3Path(path, PathType.Curved))));
             seq.Insert(0, HOTween.To(nextShooter.gameObject.transform, 0.3f, "localScale", Vector3.one * Coordinate.sizeX * nextScale));
             seq.Play();
 
@@ -682,12 +682,12 @@ public class PuzzleCtrl : MonoBehaviour
                 nextShooter.transform.position = nextPosition.transform.position;
             }));
 
-            Vector3[] parth = new Vector3[3];
+            Vector3[] path = new Vector3[3];
 
-            parth[0] = fourthPosition.transform.position;
-            parth[2] = nextPosition.transform.position;
-            parth[1] = thirdPosition.transform.position;
-            seq.Insert(0, HOTween.To(nextShooter.gameObject.transform, 0.3f, new TweenParms().Prop("position", new PlugVector3Path(parth, PathType.Curved))));
+            path[0] = fourthPosition.transform.position;
+            path[2] = nextPosition.transform.position;
+            path[1] = thirdPosition.transform.position;
+            seq.Insert(0, HOTween.To(nextShooter.gameObject.transform, 0.3f, new TweenParms().Prop("position", new PlugVector3Path(path, PathType.Curved))));
             seq.Insert(0, HOTween.To(nextShooter.gameObject.transform, 0.3f, "localScale", Vector3.one * Coordinate.sizeX * nextScale));
             seq.Play();
 
@@ -701,15 +701,15 @@ public class PuzzleCtrl : MonoBehaviour
         else
         {
             // new bubble create
-            Data.Bubble _channelData = new Data.Bubble();
+            Data.Bubble bubbleData = new Data.Bubble();
             if (currentLevel.boardCondition.startColor != null && shooterBubbleCreateCount < currentLevel.boardCondition.startColor.Length)
             {
-                _channelData.c = currentLevel.boardCondition.startColor[shooterBubbleCreateCount++];
+                bubbleData.c = currentLevel.boardCondition.startColor[shooterBubbleCreateCount++];
             }
             else
             {
-                _channelData.c = colors[UnityEngine.Random.Range(0, colors.Count)];
-                colorList.Add(_channelData.c);
+                bubbleData.c = colors[UnityEngine.Random.Range(0, colors.Count)];
+                colorList.Add(bubbleData.c);
                 if (colorList.Count > 2)
                 {
                     colorList.RemoveAt(0);
@@ -733,7 +733,7 @@ public class PuzzleCtrl : MonoBehaviour
             }
 
             nextShooter.name = "shooter";
-            nextShooter.SetData(_channelData, BubbleState.Stay);
+            nextShooter.SetData(bubbleData, BubbleState.Stay);
 
 
             if (remainCount <= 1)
@@ -772,57 +772,57 @@ public class PuzzleCtrl : MonoBehaviour
 
         if (shooter.bubbleInfo.t == (int)BubbleType.Normal && remainColors.FindIndex((int c) => c == shooter.bubbleInfo.c) < 0)
         {
-            Data.Bubble _channelData = new Data.Bubble();
-            _channelData.c = remainColors[UnityEngine.Random.Range(0, remainColors.Count)];
-            colorList.Add(_channelData.c);
+            Data.Bubble bubbleData = new Data.Bubble();
+            bubbleData.c = remainColors[UnityEngine.Random.Range(0, remainColors.Count)];
+            colorList.Add(bubbleData.c);
             if (colorList.Count > 2)
             {
                 colorList.RemoveAt(0);
             }
-            shooter.SetData(_channelData, BubbleState.Stay);
+            shooter.SetData(bubbleData, BubbleState.Stay);
         }
         
         if (nextShooter != null && nextShooter.bubbleInfo.t == (int)BubbleType.Normal && remainColors.FindIndex((int c) => c == nextShooter.bubbleInfo.c) < 0)
         {
-            Data.Bubble _channelData = new Data.Bubble();
-            _channelData.c = remainColors[UnityEngine.Random.Range(0, remainColors.Count)];
-            colorList.Add(_channelData.c);
+            Data.Bubble bubbleData = new Data.Bubble();
+            bubbleData.c = remainColors[UnityEngine.Random.Range(0, remainColors.Count)];
+            colorList.Add(bubbleData.c);
             if (colorList.Count > 2)
             {
                 colorList.RemoveAt(0);
             }
-            nextShooter.SetData(_channelData, BubbleState.Stay);
+            nextShooter.SetData(bubbleData, BubbleState.Stay);
         }
 
         if (thirdShooter != null && thirdShooter.bubbleInfo.t == (int)BubbleType.Normal && remainColors.FindIndex((int c) => c == thirdShooter.bubbleInfo.c) < 0)
         {
-            Data.Bubble _channelData = new Data.Bubble();
-            _channelData.c = remainColors[UnityEngine.Random.Range(0, remainColors.Count)];
-            colorList.Add(_channelData.c);
+            Data.Bubble bubbleData = new Data.Bubble();
+            bubbleData.c = remainColors[UnityEngine.Random.Range(0, remainColors.Count)];
+            colorList.Add(bubbleData.c);
             if (colorList.Count > 2)
             {
                 colorList.RemoveAt(0);
             }
-            thirdShooter.SetData(_channelData, BubbleState.Stay);
+            thirdShooter.SetData(bubbleData, BubbleState.Stay);
         }
 
         if (fourthShooter != null && fourthShooter.bubbleInfo.t == (int)BubbleType.Normal && remainColors.FindIndex((int c) => c == fourthShooter.bubbleInfo.c) < 0)
         {
-            Data.Bubble _channelData = new Data.Bubble();
-            _channelData.c = remainColors[UnityEngine.Random.Range(0, remainColors.Count)];
-            colorList.Add(_channelData.c);
+            Data.Bubble bubbleData = new Data.Bubble();
+            bubbleData.c = remainColors[UnityEngine.Random.Range(0, remainColors.Count)];
+            colorList.Add(bubbleData.c);
             if (colorList.Count > 2)
             {
                 colorList.RemoveAt(0);
             }
-            fourthShooter.SetData(_channelData, BubbleState.Stay);
+            fourthShooter.SetData(bubbleData, BubbleState.Stay);
         }
     }
 
     /// <summary>
     /// 조준슈터 , 다음슈터 삭제
     /// </summary>
-    void CreateItemShooter(Data.Bubble initShooter, bool isActiveCancle)
+    void CreateItemShooter(Data.Bubble initShooter, bool isActiveCancel)
     {
         // Ignored while a swap or appear animation is running. Otherwise two animations would
         // fight over the same slots.
@@ -905,7 +905,7 @@ public class PuzzleCtrl : MonoBehaviour
             }
         }
 
-        btnCancel.SetActive(isActiveCancle);
+        btnCancel.SetActive(isActiveCancel);
         itemForm.SetActive(false);
     }
     #endregion
@@ -924,7 +924,7 @@ public class PuzzleCtrl : MonoBehaviour
         }
         else
         {
-            PriveLio.Wallet.Gain("beam", 1, null);
+            PriveLio.Wallet.Gain("beam", 1);
             PriveLio.Wallet.Save();
 
         }
@@ -953,7 +953,7 @@ public class PuzzleCtrl : MonoBehaviour
         float time = 0.3f;
         Vector3 scale = Vector3.one * Coordinate.sizeX;
         Data.Bubble tmpBubbleInfo = new Data.Bubble();
-        Vector3[] parth;
+        Vector3[] path;
         TweenParms parms;
         if (shooter != null)
         {
@@ -974,11 +974,11 @@ public class PuzzleCtrl : MonoBehaviour
                     thirdShooter.SetData(tmpBubbleInfo, BubbleState.Stay);
                     thirdShooter.transform.position = nextPosition.transform.position;
 
-                    parth = new Vector3[3];
-                    parth[0] = nextPosition.transform.position;
-                    parth[2] = thirdPosition.transform.position;
-                    parth[1] = (parth[0] + parth[2]) * 0.5f + new Vector3(-0.05f, -0.05f, 0);
-                    parms = new TweenParms().Prop("position", new PlugVector3Path(parth, PathType.Curved));
+                    path = new Vector3[3];
+                    path[0] = nextPosition.transform.position;
+                    path[2] = thirdPosition.transform.position;
+                    path[1] = (path[0] + path[2]) * 0.5f + new Vector3(-0.05f, -0.05f, 0);
+                    parms = new TweenParms().Prop("position", new PlugVector3Path(path, PathType.Curved));
                     seq.Insert(0, HOTween.To(thirdShooter.transform, time, parms));
                     seq.Insert(0, HOTween.To(thirdShooter.transform, time, "localScale", scale * thirdScale));
                 }
@@ -990,11 +990,11 @@ public class PuzzleCtrl : MonoBehaviour
                     fourthShooter.SetData(tmpBubbleInfo, BubbleState.Stay);
                     fourthShooter.transform.position = nextPosition.transform.position;
 
-                    parth = new Vector3[3];
-                    parth[0] = nextPosition.transform.position;
-                    parth[2] = fourthPosition.transform.position;
-                    parth[1] = thirdPosition.transform.position;
-                    parms = new TweenParms().Prop("position", new PlugVector3Path(parth, PathType.Curved));
+                    path = new Vector3[3];
+                    path[0] = nextPosition.transform.position;
+                    path[2] = fourthPosition.transform.position;
+                    path[1] = thirdPosition.transform.position;
+                    parms = new TweenParms().Prop("position", new PlugVector3Path(path, PathType.Curved));
                     seq.Insert(0, HOTween.To(fourthShooter.transform, time, parms));
                     seq.Insert(0, HOTween.To(fourthShooter.transform, time, "localScale", scale * fourthScale));
                 }
@@ -1010,11 +1010,11 @@ public class PuzzleCtrl : MonoBehaviour
             nextShooter.SetData(tmpBubbleInfo, BubbleState.Stay);
             nextShooter.transform.position = currentPosition.transform.position;
 
-            Vector3[] parth_n = new Vector3[3];
-            parth_n[0] = currentPosition.transform.position;
-            parth_n[2] = nextPosition.transform.position;
-            parth_n[1] = (parth_n[0] + parth_n[2]) * 0.5f + new Vector3(0.2f, 0.2f, 0);
-            TweenParms parms_n = new TweenParms().Prop("position", new PlugVector3Path(parth_n, PathType.Curved));
+            Vector3[] path_n = new Vector3[3];
+            path_n[0] = currentPosition.transform.position;
+            path_n[2] = nextPosition.transform.position;
+            path_n[1] = (path_n[0] + path_n[2]) * 0.5f + new Vector3(0.2f, 0.2f, 0);
+            TweenParms parms_n = new TweenParms().Prop("position", new PlugVector3Path(path_n, PathType.Curved));
             seq.Insert(0, HOTween.To(nextShooter.transform, time, parms_n));
             seq.Insert(0, HOTween.To(nextShooter.transform, time, "localScale", scale * nextScale));
         }
@@ -1025,7 +1025,7 @@ public class PuzzleCtrl : MonoBehaviour
             shooter.name = "shooter";
         }
 
-        parth = new Vector3[3];
+        path = new Vector3[3];
         Data.Bubble initShooter = new Data.Bubble();
         if (isBeam)
         {
@@ -1033,7 +1033,7 @@ public class PuzzleCtrl : MonoBehaviour
             initShooter.x = -1;
             initShooter.y = -1;
             shooter.transform.position = beamComboProgress.transform.position;
-            parth[0] = beamComboProgress.transform.position + new Vector3(0, 0, -5);
+            path[0] = beamComboProgress.transform.position + new Vector3(0, 0, -5);
             beamComboProgress.InitGauge();
 
             if (State == GAMESTATE.PLAY && onBoosterBeam != null)
@@ -1045,7 +1045,7 @@ public class PuzzleCtrl : MonoBehaviour
         {
             initShooter.t = (int)BubbleType.Fire;
             shooter.transform.position = fireComboProgress.transform.position;
-            parth[0] = fireComboProgress.transform.position + new Vector3(0, 0, -5);
+            path[0] = fireComboProgress.transform.position + new Vector3(0, 0, -5);
             // Firing the combo Fire resets the drop counter that charges it.
             scoreInfo.dropCount = 0;
             fireComboProgress.InitGauge();
@@ -1056,10 +1056,10 @@ public class PuzzleCtrl : MonoBehaviour
     }
         shooter.SetData(initShooter, BubbleState.Stay);
 
-        parth[2] = currentPosition.transform.position;
-        parth[1] = (parth[0] + parth[2]) * 0.5f;
-        parth[1].z = shooter.transform.position.z;
-        parms = new TweenParms().Prop("position", new PlugVector3Path(parth, PathType.Curved)).Ease(EaseType.Linear).OnComplete(() => { });
+        path[2] = currentPosition.transform.position;
+        path[1] = (path[0] + path[2]) * 0.5f;
+        path[1].z = shooter.transform.position.z;
+        parms = new TweenParms().Prop("position", new PlugVector3Path(path, PathType.Curved)).Ease(EaseType.Linear).OnComplete(() => { });
         seq.Insert(0, HOTween.To(shooter.transform, time, parms));
         seq.Insert(0, HOTween.To(shooter.transform, time, "localScale", scale));
         seq.Play();
@@ -1113,7 +1113,7 @@ public class PuzzleCtrl : MonoBehaviour
                 {
                     return;
                 }
-                if (_shooter.bubbleInfo.t == 0)
+                if (_shooter.bubbleInfo.t == (int)BubbleType.Normal)
                 {
                     SetDestPosition(_shooter);    // 도착지점 계산
 
@@ -1211,7 +1211,7 @@ public class PuzzleCtrl : MonoBehaviour
 
         // shooterState returns to None immediately. The CoShoot coroutine then owns the flight and
         // sets Park when the shooter lands.
-        float realTime = (float)this.movePaths.Count / 60.0f;
+        float realTime = movePaths.Count / 60.0f;
         shooterState = ShooterState.None;
         StartCoroutine(CoShoot(realTime));
     }
@@ -1239,7 +1239,7 @@ public class PuzzleCtrl : MonoBehaviour
             shooterState = ShooterState.Park;
             // The beam skips the path flight. It plays its animator, rotated so the animation's up
             // axis points along the shot, and moves straight to Park.
-            float angle = 57.29578f * Mathf.Atan2(shooterDirection.y, shooterDirection.x) - 90f;
+            float angle = Mathf.Rad2Deg * Mathf.Atan2(shooterDirection.y, shooterDirection.x) - 90f;
             beamComposite.transform.localRotation = Quaternion.Euler(0f, 0f, angle);
 
             if (hasBeamBubble)
@@ -1261,7 +1261,7 @@ public class PuzzleCtrl : MonoBehaviour
 
             // Each path point is held until the accumulated real time reaches its scheduled time
             // i·interval. Slow frames skip ahead rather than slowing the shot.
-            float intervalTime = time / (float)movePaths.Count;     //슈팅 한 frame당 시간
+            float intervalTime = time / movePaths.Count;     //슈팅 한 frame당 시간
             float addedTime = 0.0f;     //영점을 기준으로 nintervalTime이 얼마나 지났는지
 
             moveShooter.StartTail();
@@ -1628,7 +1628,7 @@ public class PuzzleCtrl : MonoBehaviour
                                 {
                                     continue;
                                 }
-                                if(neighborPaintChangeBubble.bubbleInfo.t != 0)
+                                if(neighborPaintChangeBubble.bubbleInfo.t != (int)BubbleType.Normal)
                                 {
                                     continue;
                                 }
@@ -1646,8 +1646,8 @@ public class PuzzleCtrl : MonoBehaviour
                             // and scores a pop. At zero the stone breaks and is removed.
                             if (nextMatchBubbles[i][j].bubbleInfo.c > 0)
                             {
-                                Data.Bubble _channelData = nextMatchBubbles[i][j].bubbleInfo;
-                                _channelData.c--;
+                                Data.Bubble bubbleData = nextMatchBubbles[i][j].bubbleInfo;
+                                bubbleData.c--;
 
                                 if (scoreInfo.matchBubbles.Contains(nextMatchBubbles[i][j]))
                                 {
@@ -1662,7 +1662,7 @@ public class PuzzleCtrl : MonoBehaviour
                                 bubbleScore.transform.position = nextMatchBubbles[i][j].transform.position + (Vector3.back * 55);
                                 bubbleScore.SetData(string.Format("{0}", nextMatchBubbles[i][j].GetPopScore()));
 
-                                nextMatchBubbles[i][j].SetData(_channelData, BubbleState.Wood);
+                                nextMatchBubbles[i][j].SetData(bubbleData, BubbleState.Wood);
                             }
                             else
                             {
@@ -1730,11 +1730,11 @@ public class PuzzleCtrl : MonoBehaviour
                         {
                             isDestroy = false;
                             nextMatchBubbles[i][j].state = BubbleState.Stay;
-                            Data.Bubble _channelData = nextMatchBubbles[i][j].bubbleInfo;
+                            Data.Bubble bubbleData = nextMatchBubbles[i][j].bubbleInfo;
                             // Chain releases its hold. The bubble stays as a Normal bubble with
                             // the same colour.
-                            _channelData.t = (int)BubbleType.Normal;
-                            nextMatchBubbles[i][j].bubbleInfo = _channelData;
+                            bubbleData.t = (int)BubbleType.Normal;
+                            nextMatchBubbles[i][j].bubbleInfo = bubbleData;
                             StartCoroutine(nextMatchBubbles[i][j].CoAnimationChain(nextMatchBubbles[i][j].effectTime, new Point(x, y), 1, true, (BubbleHandler handler, int _score) => {
                                 if (scoreInfo.matchBubbles.Contains(handler))
                                 {
@@ -1824,20 +1824,20 @@ public class PuzzleCtrl : MonoBehaviour
     /// </summary>
     public bool IsMatchTarget(BubbleHandler targetBubble, int matchColor)
     {
-        Data.Bubble _channelData = targetBubble.bubbleInfo;
+        Data.Bubble bubbleData = targetBubble.bubbleInfo;
         bool isMatchTarget = false;
-        if (_channelData.t == (int)BubbleType.Normal)
+        if (bubbleData.t == (int)BubbleType.Normal)
         {
-            if (_channelData.c > 9)
+            if (bubbleData.c > 9)
             {
-                if (_channelData.c / 10 == matchColor || _channelData.c % 10 == matchColor)
+                if (bubbleData.c / 10 == matchColor || bubbleData.c % 10 == matchColor)
                 {
                     isMatchTarget = true;
                 }
             }
             else
             {
-                if (_channelData.c == matchColor)
+                if (bubbleData.c == matchColor)
                 {
                     isMatchTarget = true;
                 }
@@ -1845,7 +1845,7 @@ public class PuzzleCtrl : MonoBehaviour
         }
         else
         {
-            if (_channelData.c == matchColor)
+            if (bubbleData.c == matchColor)
             {
                 isMatchTarget = true;
             }
@@ -1932,7 +1932,7 @@ public class PuzzleCtrl : MonoBehaviour
                         nextMatchBubbles.Add(neighbors[j]);
                         matched.Add(neighbors[j]);
                         stepMatchBubbles[step].Add(neighbors[j]);
-                        neighbors[j].effectTime = (float)step * 0.1f;
+                        neighbors[j].effectTime = step * 0.1f;
                     }
                     // for chained ice type
                     else if (isContainIceBubble && matched.Contains(neighbors[j]) == false && neighbors[j].bubbleInfo.t == (int)BubbleType.Ice)
@@ -1948,7 +1948,7 @@ public class PuzzleCtrl : MonoBehaviour
                         neighbors[j].bubbleInfo.c = bubble.bubbleInfo.c;
                         matched.Add(neighbors[j]);
                         stepMatchBubbles[step].Add(neighbors[j]);
-                        neighbors[j].effectTime = (float)step * 0.1f;
+                        neighbors[j].effectTime = step * 0.1f;
                     }
                 }
             }
@@ -2159,7 +2159,7 @@ public class PuzzleCtrl : MonoBehaviour
                         {
                             stepMatchBubbles[i][j].state = BubbleState.Match;
                         }
-                        stepMatchBubbles[i][j].effectTime = offsetTime + ((float)i * 0.1f);
+                        stepMatchBubbles[i][j].effectTime = offsetTime + (i * 0.1f);
                     }
                 }
             }
@@ -2267,7 +2267,7 @@ public class PuzzleCtrl : MonoBehaviour
 
         if (highY >= 8) // 12가 맥스
         {
-            destPosition = new Vector3(0, (Coordinate.sizeY * ((float)highY - 7.6f)), 0);
+            destPosition = new Vector3(0, (Coordinate.sizeY * (highY - 7.6f)), 0);
             // The cached shot path is cleared whenever the board moves, because those world
             // positions are no longer valid.
             movePaths.Clear();
@@ -2574,8 +2574,7 @@ public class PuzzleCtrl : MonoBehaviour
             int y = dropBubbles[i].bubbleInfo.y;
             Vector3 destPosition = dropBubbles[i].transform.position;
             Vector3 sPosition = new Vector3(Mathf.Clamp(UnityEngine.Random.Range(destPosition.x - 3, destPosition.x + 3), minX, maxX), dropPosition.transform.position.y, dropPosition.transform.position.z);
-            float randZ = UnityEngine.Random.Range(0, 0.5f);
-            sPosition.y += randZ;   
+            sPosition.y += UnityEngine.Random.Range(0, 0.5f);
             grid.Destroy(new Point(x, y));
 
             float time = (destPosition.y - sPosition.y) / 6.5f;
@@ -2694,14 +2693,14 @@ public class PuzzleCtrl : MonoBehaviour
             }
             else
             {
-                Data.Bubble _channelData = new Data.Bubble();
-                _channelData.x = 0;
-                _channelData.y = 0;
-                _channelData.c = currentLevel.boardCondition.color[UnityEngine.Random.Range(0, currentLevel.boardCondition.color.Length)];
-                _channelData.t = (int)BubbleType.Normal;
+                Data.Bubble bubbleData = new Data.Bubble();
+                bubbleData.x = 0;
+                bubbleData.y = 0;
+                bubbleData.c = currentLevel.boardCondition.color[UnityEngine.Random.Range(0, currentLevel.boardCondition.color.Length)];
+                bubbleData.t = (int)BubbleType.Normal;
 
                 createBubble = BMPool.GetItem<BubbleHandler>("Bubble", transform);
-                createBubble.SetData(_channelData, BubbleState.Stay);
+                createBubble.SetData(bubbleData, BubbleState.Stay);
                 createBubble.transform.position = nextPosition.transform.position;
             }
 
@@ -2980,9 +2979,9 @@ public class PuzzleCtrl : MonoBehaviour
 
     void SetIceBubble(BubbleHandler iceBubble)
     {
-        Data.Bubble _channelData = iceBubble.bubbleInfo;
-        _channelData.t = 0;
-        iceBubble.SetData(_channelData, BubbleState.Ice);
+        Data.Bubble bubbleData = iceBubble.bubbleInfo;
+        bubbleData.t = (int)BubbleType.Normal;
+        iceBubble.SetData(bubbleData, BubbleState.Ice);
     }
 
     public void ChangeMorphBubble(System.Action<float> returnTime)
@@ -3099,9 +3098,7 @@ public class PuzzleCtrl : MonoBehaviour
     /// </summary>
     void SetShooterDirection(Vector3 touchPos, Vector3 startPos)
     {
-        // 57.29578 converts radians to degrees (180/π). The 0.017453292 below converts degrees
-        // back to radians.
-        float _shooterAngle = 57.29578f * Mathf.Atan2((touchPos.y - startPos.y), (touchPos.x - startPos.x));
+        float _shooterAngle = Mathf.Rad2Deg * Mathf.Atan2((touchPos.y - startPos.y), (touchPos.x - startPos.x));
 
         if (Mathf.Abs(_shooterAngle) < 10)
         {
@@ -3117,7 +3114,7 @@ public class PuzzleCtrl : MonoBehaviour
         // near-horizontal negatives.
         if (_shooterAngle < 0) return;
 
-        shooterDirection = new Vector3(Mathf.Cos(0.017453292f * _shooterAngle), Mathf.Sin(0.017453292f * _shooterAngle), 0);
+        shooterDirection = new Vector3(Mathf.Cos(Mathf.Deg2Rad * _shooterAngle), Mathf.Sin(Mathf.Deg2Rad * _shooterAngle), 0);
     }
 
     /// <summary>
@@ -3494,8 +3491,7 @@ public class PuzzleCtrl : MonoBehaviour
         float lengthC = Vector3.Distance(c, a);
         float sp = (lengthA + lengthB + lengthC) / 2;
         float sarea = Mathf.Sqrt(sp * (sp - lengthA) * (sp - lengthB) * (sp - lengthC));
-        float hypotenuse = 2 * sarea / lengthA;
-        return hypotenuse;
+        return 2 * sarea / lengthA;
     }
 
     #endregion
@@ -3653,7 +3649,7 @@ public class PuzzleCtrl : MonoBehaviour
 
         BubbleHandler temp = shooter;
 
-        Vector3[] parth = new Vector3[3];
+        Vector3[] path = new Vector3[3];
 
         Sequence seq = new Sequence(new SequenceParms().OnComplete(() =>
         {
@@ -3664,69 +3660,69 @@ public class PuzzleCtrl : MonoBehaviour
 
         // current bubble move
         shooter = nextShooter;
-        parth[0] = nextPosition.transform.position;
-        parth[2] = currentPosition.transform.position;
-        parth[2].z = shooter.transform.position.z;
-        parth[1] = (parth[0] + parth[2]) * 0.5f + new Vector3(0.2f, 0.2f, 0);
-        seq.Insert(0, HOTween.To(shooter.gameObject.transform, 0.3f, new TweenParms().Prop("position", new PlugVector3Path(parth, PathType.Curved))));
+        path[0] = nextPosition.transform.position;
+        path[2] = currentPosition.transform.position;
+        path[2].z = shooter.transform.position.z;
+        path[1] = (path[0] + path[2]) * 0.5f + new Vector3(0.2f, 0.2f, 0);
+        seq.Insert(0, HOTween.To(shooter.gameObject.transform, 0.3f, new TweenParms().Prop("position", new PlugVector3Path(path, PathType.Curved))));
         seq.Insert(0, HOTween.To(shooter.gameObject.transform, 0.3f, "localScale", Vector3.one * Coordinate.sizeX));
 
         // next bubble move
         if (thirdShooter != null && thirdShooter.gameObject.activeSelf == true)
         {
             nextShooter = thirdShooter;
-            parth = new Vector3[3];
-            parth[0] = thirdPosition.transform.position;
-            parth[2] = nextPosition.transform.position;
-            parth[1] = (parth[0] + parth[2]) * 0.5f + new Vector3(0.05f, -0.05f, 0);
-            seq.Insert(0, HOTween.To(nextShooter.gameObject.transform, 0.3f, new TweenParms().Prop("position", new PlugVector3Path(parth, PathType.Curved))));
+            path = new Vector3[3];
+            path[0] = thirdPosition.transform.position;
+            path[2] = nextPosition.transform.position;
+            path[1] = (path[0] + path[2]) * 0.5f + new Vector3(0.05f, -0.05f, 0);
+            seq.Insert(0, HOTween.To(nextShooter.gameObject.transform, 0.3f, new TweenParms().Prop("position", new PlugVector3Path(path, PathType.Curved))));
             seq.Insert(0, HOTween.To(nextShooter.gameObject.transform, 0.3f, new TweenParms().Prop("localScale", Vector3.one * Coordinate.sizeX * nextScale)));
 
             // third bubble move
             thirdShooter = fourthShooter;
-            parth = new Vector3[3];
-            parth[0] = fourthPosition.transform.position;
-            parth[2] = thirdPosition.transform.position;
-            parth[1] = (parth[0] + parth[2]) * 0.5f + new Vector3(-0.05f, -0.05f, 0);
-            seq.Insert(0, HOTween.To(thirdShooter.gameObject.transform, 0.3f, new TweenParms().Prop("position", new PlugVector3Path(parth, PathType.Curved))));
+            path = new Vector3[3];
+            path[0] = fourthPosition.transform.position;
+            path[2] = thirdPosition.transform.position;
+            path[1] = (path[0] + path[2]) * 0.5f + new Vector3(-0.05f, -0.05f, 0);
+            seq.Insert(0, HOTween.To(thirdShooter.gameObject.transform, 0.3f, new TweenParms().Prop("position", new PlugVector3Path(path, PathType.Curved))));
             seq.Insert(0, HOTween.To(thirdShooter.gameObject.transform, 0.3f, new TweenParms().Prop("localScale", Vector3.one * Coordinate.sizeX * thirdScale)));
 
             // fouth bubble move
             fourthShooter = temp;
-            parth = new Vector3[3];
-            parth[0] = currentPosition.transform.position;
-            parth[2] = fourthPosition.transform.position;
-            parth[1] = (parth[0] + parth[2]) * 0.5f + new Vector3(-0.2f, 0.2f, 0);
-            seq.Insert(0, HOTween.To(fourthShooter.gameObject.transform, 0.3f, new TweenParms().Prop("position", new PlugVector3Path(parth, PathType.Curved))));
+            path = new Vector3[3];
+            path[0] = currentPosition.transform.position;
+            path[2] = fourthPosition.transform.position;
+            path[1] = (path[0] + path[2]) * 0.5f + new Vector3(-0.2f, 0.2f, 0);
+            seq.Insert(0, HOTween.To(fourthShooter.gameObject.transform, 0.3f, new TweenParms().Prop("position", new PlugVector3Path(path, PathType.Curved))));
             seq.Insert(0, HOTween.To(fourthShooter.gameObject.transform, 0.3f, new TweenParms().Prop("localScale", Vector3.one * Coordinate.sizeX * fourthScale)));
         }
         else if (fourthShooter != null && fourthShooter.gameObject.activeSelf == true)
         {
             nextShooter = fourthShooter;
-            parth = new Vector3[3];
-            parth[0] = fourthPosition.transform.position;
-            parth[2] = nextPosition.transform.position;
-            parth[1] = thirdPosition.transform.position;
-            seq.Insert(0, HOTween.To(nextShooter.gameObject.transform, 0.3f, new TweenParms().Prop("position", new PlugVector3Path(parth, PathType.Curved))));
+            path = new Vector3[3];
+            path[0] = fourthPosition.transform.position;
+            path[2] = nextPosition.transform.position;
+            path[1] = thirdPosition.transform.position;
+            seq.Insert(0, HOTween.To(nextShooter.gameObject.transform, 0.3f, new TweenParms().Prop("position", new PlugVector3Path(path, PathType.Curved))));
             seq.Insert(0, HOTween.To(nextShooter.gameObject.transform, 0.3f, new TweenParms().Prop("localScale", Vector3.one * Coordinate.sizeX * nextScale)));
 
             // fouth bubble move
             fourthShooter = temp;
-            parth = new Vector3[3];
-            parth[0] = currentPosition.transform.position;
-            parth[2] = fourthPosition.transform.position;
-            parth[1] = (parth[0] + parth[2]) * 0.5f + new Vector3(-0.2f, 0.2f, 0);
-            seq.Insert(0, HOTween.To(fourthShooter.gameObject.transform, 0.3f, new TweenParms().Prop("position", new PlugVector3Path(parth, PathType.Curved))));
+            path = new Vector3[3];
+            path[0] = currentPosition.transform.position;
+            path[2] = fourthPosition.transform.position;
+            path[1] = (path[0] + path[2]) * 0.5f + new Vector3(-0.2f, 0.2f, 0);
+            seq.Insert(0, HOTween.To(fourthShooter.gameObject.transform, 0.3f, new TweenParms().Prop("position", new PlugVector3Path(path, PathType.Curved))));
             seq.Insert(0, HOTween.To(fourthShooter.gameObject.transform, 0.3f, new TweenParms().Prop("localScale", Vector3.one * Coordinate.sizeX * fourthScale)));
         }
         else
         {
             nextShooter = temp;
-            parth = new Vector3[3];
-            parth[0] = currentPosition.transform.position;
-            parth[2] = nextPosition.transform.position;
-            parth[1] = (parth[0] + parth[2]) * 0.5f + new Vector3(-0.2f, -0.2f, 0);
-            seq.Insert(0, HOTween.To(nextShooter.gameObject.transform, 0.3f, new TweenParms().Prop("position", new PlugVector3Path(parth, PathType.Curved))));
+            path = new Vector3[3];
+            path[0] = currentPosition.transform.position;
+            path[2] = nextPosition.transform.position;
+            path[1] = (path[0] + path[2]) * 0.5f + new Vector3(-0.2f, -0.2f, 0);
+            seq.Insert(0, HOTween.To(nextShooter.gameObject.transform, 0.3f, new TweenParms().Prop("position", new PlugVector3Path(path, PathType.Curved))));
             seq.Insert(0, HOTween.To(nextShooter.gameObject.transform, 0.3f, new TweenParms().Prop("localScale", Vector3.one * Coordinate.sizeX * nextScale)));
         }
         seq.Play();
@@ -3851,7 +3847,7 @@ public class PuzzleCtrl : MonoBehaviour
             }
             else
             {
-                PriveLio.Wallet.Use("fire", 1, null);
+                PriveLio.Wallet.Use("fire", 1);
                 PriveLio.Wallet.Save();
 
                 return true;
@@ -3862,7 +3858,7 @@ public class PuzzleCtrl : MonoBehaviour
         {
             if (currentLevel.levelNumber != 18)
             {
-                PriveLio.Wallet.Use("lightning", 1, null);
+                PriveLio.Wallet.Use("lightning", 1);
                 PriveLio.Wallet.Save();                
             }
             return true;
@@ -3871,7 +3867,7 @@ public class PuzzleCtrl : MonoBehaviour
         {
             if (currentLevel.levelNumber != 11)
             {
-                PriveLio.Wallet.Use("rainbow", 1, null);
+                PriveLio.Wallet.Use("rainbow", 1);
                 PriveLio.Wallet.Save();
             }
             
@@ -3886,7 +3882,7 @@ public class PuzzleCtrl : MonoBehaviour
             }
             else
             {
-                PriveLio.Wallet.Use("beam", 1, null);
+                PriveLio.Wallet.Use("beam", 1);
                 PriveLio.Wallet.Save();
 
                 return true;
@@ -3897,7 +3893,7 @@ public class PuzzleCtrl : MonoBehaviour
         return false;
     }
 
-    public void BallFire(bool isActiveCancle = true)
+    public void BallFire(bool isActiveCancel = true)
     {
         if (shooterState != ShooterState.Stay)
         {
@@ -3908,11 +3904,11 @@ public class PuzzleCtrl : MonoBehaviour
         shooterState = ShooterState.None;
         Data.Bubble initShooter = new Data.Bubble();
         initShooter.t = (int)BubbleType.Fire;
-        CreateItemShooter(initShooter, isActiveCancle);
+        CreateItemShooter(initShooter, isActiveCancel);
         shooterState = ShooterState.Stay;
 	}
 
-    public void BallBeam(bool isActiveCancle = true)
+    public void BallBeam(bool isActiveCancel = true)
     {
         if (shooterState != ShooterState.Stay)
         {
@@ -3921,11 +3917,11 @@ public class PuzzleCtrl : MonoBehaviour
         shooterState = ShooterState.None;
         Data.Bubble initShooter = new Data.Bubble();
         initShooter.t = (int)BubbleType.Beam;
-        CreateItemShooter(initShooter, isActiveCancle);
+        CreateItemShooter(initShooter, isActiveCancel);
         shooterState = ShooterState.Stay;
     }
 
-    public void BallLightning(bool isActiveCancle = true)
+    public void BallLightning(bool isActiveCancel = true)
     {
         if (shooterState != ShooterState.Stay)
         {
@@ -3934,11 +3930,11 @@ public class PuzzleCtrl : MonoBehaviour
         shooterState = ShooterState.None;
         Data.Bubble initShooter = new Data.Bubble();
         initShooter.t = (int)BubbleType.Lightning;
-        CreateItemShooter(initShooter, isActiveCancle);
+        CreateItemShooter(initShooter, isActiveCancel);
         shooterState = ShooterState.Stay;
     }
 
-    public void BallRainbow(bool isActiveCancle = true)
+    public void BallRainbow(bool isActiveCancel = true)
     {
         if (shooterState != ShooterState.Stay)
         {
@@ -3948,7 +3944,7 @@ public class PuzzleCtrl : MonoBehaviour
         Data.Bubble initShooter = new Data.Bubble();
         initShooter.t = (int)BubbleType.Rainbow;
         
-        CreateItemShooter(initShooter, isActiveCancle);
+        CreateItemShooter(initShooter, isActiveCancel);
         shooterState = ShooterState.Stay;
     }
 
