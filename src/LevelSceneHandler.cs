@@ -393,7 +393,7 @@ public class LevelSceneHandler : MonoBehaviour, IGameScene
 				// addMoveCount and adding isEdit.
 				parm.Clear();
 				parm.Add("isEdit", false);
-				parm.Add("addMoveCount", (object)addCount);
+				parm.Add("addMoveCount", addCount);
 				Scene.ChangeTo("PlayScene", parm);
 			}
 

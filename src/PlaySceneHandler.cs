@@ -62,7 +62,7 @@ public class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
 
 	private int addMoveCount;
 
-	private bool isVaildOpenExitPopup = true;
+	private bool isValidOpenExitPopup = true;
 
 	private bool isShowTutorialStep1;
 
@@ -88,17 +88,17 @@ public class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
 		Vector2 screenSize = BunnyBannerAnchor.GetScreenSize();
 		// Width-first sizing: a cell is the screen width divided by the column count. Rows are
 		// packed hexagonally, so each row is 0.866 of a cell tall.
-		float num = screenSize.x / Coordinate.width;
+		float sizeX = screenSize.x / Coordinate.width;
 		// If sixteen rows at that size would not fit the screen height, less a 4-unit margin, the
 		// cell size is taken from the height instead. The result always fits both directions.
-		if (num * 0.866f * 16f > screenSize.y - 4f)
+		if (sizeX * 0.866f * Coordinate.height > screenSize.y - 4f)
 		{
 			// Example: screen height 20 and Coordinate.height 16 give (20 - 4) / (0.866 * 16),
 			// about 1.155 units per cell.
-			num = (screenSize.y - 4f) / (0.866f * Coordinate.height);
+			sizeX = (screenSize.y - 4f) / (0.866f * Coordinate.height);
 		}
-		Coordinate.sizeX = 1f * num;
-		Coordinate.sizeY = 0.866f * num;
+		Coordinate.sizeX = 1f * sizeX;
+		Coordinate.sizeY = 0.866f * sizeX;
 		// The side walls sit at half the board width on either side of the centre, so they follow
 		// the cell size computed above.
 		leftLine.transform.localPosition = Vector3.left * (Coordinate.sizeX * Coordinate.width / 2f);
@@ -112,15 +112,15 @@ public class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
 	{
 		// The caller must supply the "isEdit" and "addMoveCount" entries; a missing key or a wrong
 		// type throws here.
-		Dictionary<string, object> dictionary = (Dictionary<string, object>)param;
-		isEdit = (bool)dictionary["isEdit"];
+		Dictionary<string, object> levelData = (Dictionary<string, object>)param;
+		isEdit = (bool)levelData["isEdit"];
 		if (isEdit)
 		{
 			// This runs before any level is loaded here. LoadLevel calls CheckUnlockItem again
 			// against currentlevel.
 			CheckUnlockItem();
 		}
-		addMoveCount = (int)dictionary["addMoveCount"];
+		addMoveCount = (int)levelData["addMoveCount"];
 		// Every subscription here must have a matching removal in OnLeaveScene; otherwise a later
 		// scene would keep calling into this handler.
 		puzzleCtrl.onPuzzleClearStart += OnClearStart;
@@ -162,9 +162,8 @@ public class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
 	{
 		// The bounds start as a zero-size box at the object's position, so the result always
 		// includes that point even if no renderer does.
-		Bounds result = new Bounds(go.transform.position, UnityEngine.Vector3.zero);
-		Renderer[] componentsInChildren = go.GetComponentsInChildren<Renderer>();
-		foreach (Renderer renderer in componentsInChildren)
+		Bounds result = new Bounds(go.transform.position, Vector3.zero);
+		foreach (Renderer renderer in go.GetComponentsInChildren<Renderer>())
 		{
 			result.Encapsulate(renderer.bounds);
 		}
@@ -192,7 +191,7 @@ public class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
 		{
 			return;
 		}
-		if (puzzleCtrl.shooterState != 0)
+		if (puzzleCtrl.shooterState != ShooterState.Stay)
 		{
 			return;
 		}
@@ -237,7 +236,7 @@ public class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
 		{
 			return;
 		}
-		if (puzzleCtrl.shooterState != 0)
+		if (puzzleCtrl.shooterState != ShooterState.Stay)
 		{
 			return;
 		}
@@ -274,7 +273,7 @@ public class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
 		{
 			return;
 		}
-		if (puzzleCtrl.shooterState != 0)
+		if (puzzleCtrl.shooterState != ShooterState.Stay)
 		{
 			return;
 		}
@@ -309,7 +308,7 @@ public class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
 		{
 			return;
 		}
-		if (puzzleCtrl.shooterState != 0)
+		if (puzzleCtrl.shooterState != ShooterState.Stay)
 		{
 			return;
 		}
@@ -342,7 +341,7 @@ public class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
 
 	private void OnClickAddMove()
 	{
-		if (puzzleCtrl.shooterState != 0)
+		if (puzzleCtrl.shooterState != ShooterState.Stay)
 		{
 			return;
 		}
@@ -360,7 +359,7 @@ public class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
 
 	private void OnClickPause()
 	{
-		if (puzzleCtrl.shooterState != 0)
+		if (puzzleCtrl.shooterState != ShooterState.Stay)
 		{
 			return;
 		}
@@ -594,9 +593,9 @@ public class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
 	private void NoContinue()
 	{
 		BMSoundHelper.Play("play_fail");
-		// After the fail popup opens, isVaildOpenExitPopup stays false until LoadLevel sets it
+		// After the fail popup opens, isValidOpenExitPopup stays false until LoadLevel sets it
 		// back to true.
-		isVaildOpenExitPopup = false;
+		isValidOpenExitPopup = false;
 		// The "A" postfix picks the alternate popup layout; both branches handle the results the
 		// same way.
 		if (DataContainer<Data.Root>.GetPostfix() == "A")
@@ -639,8 +638,8 @@ public class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
 				}
 				else
 				{
-					object[] paramList2 = new object[2] { false, false };
-					Scene.ChangeTo("LevelScene", paramList2);
+					object[] paramList = new object[2] { false, false };
+					Scene.ChangeTo("LevelScene", paramList);
 				}
 				break;
 			case FAILPOPUP_RESULT.RETRY:
@@ -663,7 +662,7 @@ public class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
 	{
 		SingletonMonoBehaviour<Director>.Instance.BGMSetting();
 		ballChangeCount = 0;
-		isVaildOpenExitPopup = true;
+		isValidOpenExitPopup = true;
 		puzzleCtrl.LoadLevel(currentlevel, isAddBeam);
 		addMove.SetActive(false);
 		moveLeftAnimator.gameObject.SetActive(false);
@@ -699,7 +698,7 @@ public class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
 		});
 		// This reverses the 4-unit drop made in LoadLevel. The tween starts from the current
 		// position, so a second call before a reload would lift the bar too high.
-		HOTween.To(bottom.transform, 0.5f, new TweenParms().Prop("position", bottom.transform.position + UnityEngine.Vector3.up * 4f));
+		HOTween.To(bottom.transform, 0.5f, new TweenParms().Prop("position", bottom.transform.position + Vector3.up * 4f));
 	}
 
 	private void ShowSpecialOffer()
@@ -831,9 +830,9 @@ public class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
 			Scene.QueuePopup("TutorialPopup", paramList, delegate
 			{
 				puzzleCtrl.shooterState = tempShooterState;
-				// Only None or the zero state are expected here. Any other captured state is
+				// Only None or Stay are expected here. Any other captured state is
 				// logged but still restored.
-				if (tempShooterState != ShooterState.None && tempShooterState != 0)
+				if (tempShooterState != ShooterState.None && tempShooterState != ShooterState.Stay)
 				{
 					Debug.LogError("error " + tempShooterState);
 				}
@@ -913,17 +912,17 @@ public class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
 	private void OnCloseClearRibbonPopup(bool isMove, ScoreInfo scoreInfo)
 	{
 		object[] paramList = new object[4] { currentlevel, scoreInfo, isMove, isEdit };
-		isVaildOpenExitPopup = false;
-		int num = currentlevel.levelNumber + 1;
-		if (isMove && (num == 1 || num == 21))
+		isValidOpenExitPopup = false;
+		int levelNum = currentlevel.levelNumber + 1;
+		if (isMove && (levelNum == 1 || levelNum == 21))
 		{
 			// Builds the AppsFlyer event name from the one-based level, for example af_level21.
-			string text = string.Format("af_level{0}", num);
+			string eventName = string.Format("af_level{0}", levelNum);
 			Dictionary<string, string> eventValue = new Dictionary<string, string>
 			{
-				{ text, "1" }
+				{ eventName, "1" }
 			};
-			AppsFlyer.trackRichEvent(text, eventValue);
+			AppsFlyer.trackRichEvent(eventName, eventValue);
 		}
 		if (DataContainer<Data.Root>.GetPostfix() == "A")
 		{
@@ -1005,8 +1004,8 @@ public class PlaySceneHandler : MonoBehaviour, IGameScene, IHandlerBase
 		}
 		if (type == ClearType.Close)
 		{
-			object[] paramList2 = new object[2] { isMove, false };
-			Scene.ChangeTo("LevelScene", paramList2);
+			object[] paramList = new object[2] { isMove, false };
+			Scene.ChangeTo("LevelScene", paramList);
 		}
 		else if (type == ClearType.Next)
 		{

@@ -68,7 +68,7 @@ public class TutorialPopupHandler : MonoBehaviour,IPopupWnd,IHandlerBase
         //마스크 사이즈는 1일때 기본 사이즈 2
         maskRoot.gameObject.SetActive(false);
         // A maskSize of 1 gives a local scale of 2; a maskSize of 3 gives 6.
-        mask.transform.localScale = Vector3.one * 2f * (float)tutorial.maskSize;
+        mask.transform.localScale = Vector3.one * 2f * tutorial.maskSize;
 
         isGuide = false;
         isCloseable = false;
