@@ -52,14 +52,14 @@ public class Clear2PopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
 
 	public void OnEnterPopup(object param)
 	{
-        BMSoundHelper.Play("popup_in", false, 1f);
+        BMSoundHelper.Play("popup_in");
 
-        object[] obj = (object[])param;
+        object[] parameters = (object[])param;
 
-        level       = (Data.Level)obj[0];
-        scoreInfo   = (ScoreInfo)obj[1];
-        isFirstClear = (bool)obj[2];
-        isEdit = (bool)obj[3];
+        level       = (Data.Level)parameters[0];
+        scoreInfo   = (ScoreInfo)parameters[1];
+        isFirstClear = (bool)parameters[2];
+        isEdit = (bool)parameters[3];
 
 
         levelNumber.text = "Level " + (level.levelNumber + 1);
@@ -89,15 +89,15 @@ public class Clear2PopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
             coins[i].SetActive(false);
         }
 
-        int curLevel = GetClearLevelCount();
+        int clearCount = GetClearLevelCount();
         progressPercent = 0;
 
         if (isFirstClear)
         {
 
-            if (curLevel <= 4)
-                progressPercent = ((curLevel) % 4 == 0 ? 100 : ((curLevel) % 4)/4f * 100);
-            else progressPercent = ((curLevel - 4) % 8 == 0 ? 100 : ((curLevel - 4) % 8) / 8f * 100);
+            if (clearCount <= 4)
+                progressPercent = ((clearCount) % 4 == 0 ? 100 : ((clearCount) % 4)/4f * 100);
+            else progressPercent = ((clearCount - 4) % 8 == 0 ? 100 : ((clearCount - 4) % 8) / 8f * 100);
 
             // The box is granted only when the bar reaches 100 outside edit mode; edit mode always
             // leaves the popup closeable and grants nothing.
@@ -119,17 +119,17 @@ public class Clear2PopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
             }
             // The shown bar starts from the count before this clear, so the tween in
             // CoRewardAnimation fills from the old value up to progressPercent.
-            curLevel--;
+            clearCount--;
         }
         else
         {
             isCloseable = true;
         }
 
-        if (curLevel <= 4)
-            progress.Percent = ((curLevel) % 4 == 0 ? 100 : ((curLevel) % 4) / 4f * 100);
+        if (clearCount <= 4)
+            progress.Percent = ((clearCount) % 4 == 0 ? 100 : ((clearCount) % 4) / 4f * 100);
         else
-            progress.Percent = ((curLevel - 4) % 8 == 0 ? 100 : ((curLevel - 4) % 8) / 8f * 100);
+            progress.Percent = ((clearCount - 4) % 8 == 0 ? 100 : ((clearCount - 4) % 8) / 8f * 100);
 
         // A full bar means the previous box was already paid, so the bar restarts empty instead of
         // showing 100.
@@ -149,7 +149,7 @@ public class Clear2PopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
 
 	public void OnLeavePopup()
 	{
-        BMSoundHelper.Play("popup_out", false, 1f);
+        BMSoundHelper.Play("popup_out");
     }
 
     void SetNextButton()
@@ -171,7 +171,7 @@ public class Clear2PopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
                 btnNext.SetActive(false);
                 btnNext2.SetActive(true);
 
-                DWATTHelper.logEvent("RewardAds", new object[] { "ClearPopup", "Show" });
+                DWATTHelper.logEvent("RewardAds", "ClearPopup", "Show");
             }
             else
             {
@@ -179,7 +179,7 @@ public class Clear2PopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
 
                 btnNext.SetActive(true);
                 btnNext2.SetActive(false);
-                DWATTHelper.logEvent("RewardAds", new object[] { "ClearPopup", "Hide" });
+                DWATTHelper.logEvent("RewardAds", "ClearPopup", "Hide");
             }
         }
         else
@@ -210,7 +210,7 @@ public class Clear2PopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
             yield return new WaitForSeconds(0.2f);
             Holoville.HOTween.HOTween.To(stars[i].transform, 0.2f, new TweenParms().Prop("localScale", Vector3.one).Ease(EaseType.EaseOutBack));
 
-            BMSoundHelper.Play(string.Format("clear_star{0}", i + 1), false, 1f);
+            BMSoundHelper.Play(string.Format("clear_star{0}", i + 1));
             yield return new WaitForSeconds(0.2f);
             particle[i].Play();
         }
@@ -218,7 +218,7 @@ public class Clear2PopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
         // Uses >= so a score equal to the stored best still shows the best label.
         if (scoreInfo.score >= level.record.bestScore)
         {
-            BMSoundHelper.Play("clear_highscore", false, 1f);
+            BMSoundHelper.Play("clear_highscore");
             best.gameObject.SetActive(true);
 
             best.transform.localScale = Vector3.one * 1.2f;
@@ -265,7 +265,7 @@ public class Clear2PopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
     public IEnumerator CoTresureAnimation()
     {
         rewardbox.Play("open");
-        BMSoundHelper.Play("clear_gift", false, 1f);
+        BMSoundHelper.Play("clear_gift");
         yield return new WaitForSeconds(0.1f);
         
         rewardCoinText.text = "+25";
@@ -286,12 +286,12 @@ public class Clear2PopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
             {
                 btnDoubleReward.SetActive(true);
                 btnClaim.SetActive(true);
-                DWATTHelper.logEvent("RewardAds", new object[] { "LevelClearBox", "Show" });
+                DWATTHelper.logEvent("RewardAds", "LevelClearBox", "Show");
             }
             else
             {
                 btnClaim2.SetActive(true);
-                DWATTHelper.logEvent("RewardAds", new object[] { "LevelClearBox", "Hide" });
+                DWATTHelper.logEvent("RewardAds", "LevelClearBox", "Hide");
             }
         }
     }
@@ -325,7 +325,7 @@ public class Clear2PopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
             Holoville.HOTween.HOTween.To(coins[i].transform, 1f, parms);
 
             yield return new WaitForSeconds(0.1f);
-            BMSoundHelper.Play("common_getcoin", false, 1f);
+            BMSoundHelper.Play("common_getcoin");
         }
 
         yield return new WaitForSeconds(1f);
@@ -348,7 +348,7 @@ public class Clear2PopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
         if (level.levelNumber == 11 || level.levelNumber == 27)
         {
             if (!DataContainer<Data.Root>.Data.userdata.record.isOpendReview)
-                Scene.ShowPopup("HavingFunPopup", null, null);
+                Scene.ShowPopup("HavingFunPopup");
             
         }
         // The popup can be closed only after the coins finish, which blocks navigation during the
@@ -382,7 +382,7 @@ public class Clear2PopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
             Holoville.HOTween.HOTween.To(coins[i].transform, 1f, parms);
 
             yield return new WaitForSeconds(0.1f);
-            BMSoundHelper.Play("common_getcoin", false, 1f);
+            BMSoundHelper.Play("common_getcoin");
         }
 
         yield return new WaitForSeconds(1f);
@@ -425,7 +425,7 @@ public class Clear2PopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
     private void OnClickNext()
 	{
         if (!isCloseable)   return;
-        BMSoundHelper.Play("common_button", false, 1f);
+        BMSoundHelper.Play("common_button");
         if (Scene.IsPopupOpen("Clear2Popup"))
 			Scene.ClosePopup("Clear2Popup", ClearType.Next);
 	}
@@ -433,7 +433,7 @@ public class Clear2PopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
     private void OnClickClose()
     {
         if (!isCloseable) return;
-        BMSoundHelper.Play("common_button", false, 1f);
+        BMSoundHelper.Play("common_button");
         if (Scene.IsPopupOpen("Clear2Popup"))
             Scene.ClosePopup("Clear2Popup", ClearType.Close);
     }
@@ -441,7 +441,7 @@ public class Clear2PopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
     private void OnClickReplay()
     {
         if (!isCloseable) return;
-        BMSoundHelper.Play("common_button", false, 1f);
+        BMSoundHelper.Play("common_button");
         if (Scene.IsPopupOpen("Clear2Popup"))
             Scene.ClosePopup("Clear2Popup", ClearType.Replay);
     }
@@ -451,26 +451,26 @@ public class Clear2PopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
         // isClaim blocks a second claim once the coin animation has started.
         if (isClaim)    return;
         isCloseable = false;
-        BMSoundHelper.Play("common_button", false, 1f);
+        BMSoundHelper.Play("common_button");
 
         // With no connection the base 25 coins are still paid out through the plain claim
         // animation.
         if (Application.internetReachability == NetworkReachability.NotReachable)
         {
-            DWATTHelper.logEvent("RewardAds", new object[] { "LevelClearBox", "Fail" });
+            DWATTHelper.logEvent("RewardAds", "LevelClearBox", "Fail");
             StartCoroutine("CoCoinAnimation");
             return;
         }
 
         // The scene is locked while the video plays and unlocked in the callback for both results.
         Scene.Lock();
-        DWATTHelper.logEvent("RewardAds", new object[] { "LevelClearBox", "Impression" });
+        DWATTHelper.logEvent("RewardAds", "LevelClearBox", "Impression");
         RewardVideoAd.ShowVideo(result =>
         {
             Scene.Unlock();
             if (result)
             {
-                DWATTHelper.logEvent("RewardAds", new object[] { "LevelClearBox", "Receive" });
+                DWATTHelper.logEvent("RewardAds", "LevelClearBox", "Receive");
                 rewardCoinText.text = "+50";
                 // Adds 25 more on top of the 25 granted at open, which makes the +50 shown.
                 PriveLio.Wallet.Gain("coin", 25, "LevelClearBox");
@@ -483,7 +483,7 @@ public class Clear2PopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
             }
             else
             {
-                DWATTHelper.logEvent("RewardAds", new object[] { "LevelClearBox", "Cancel" });
+                DWATTHelper.logEvent("RewardAds", "LevelClearBox", "Cancel");
                 StartCoroutine("CoCoinAnimation");
             }
         });
@@ -493,7 +493,7 @@ public class Clear2PopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
 	{
         if (isClaim)    return;
         isCloseable = false;
-        BMSoundHelper.Play("common_button", false, 1f);
+        BMSoundHelper.Play("common_button");
         StartCoroutine("CoCoinAnimation");
     }
 
@@ -501,11 +501,11 @@ public class Clear2PopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
     {
         if (isClaim)    return;
         isCloseable = false;
-        BMSoundHelper.Play("common_button", false, 1f);
+        BMSoundHelper.Play("common_button");
 
         if (Application.internetReachability == NetworkReachability.NotReachable)
         {
-            DWATTHelper.logEvent("RewardAds", new object[] { "ClearPopup", "Fail" });
+            DWATTHelper.logEvent("RewardAds", "ClearPopup", "Fail");
             // Without a connection the extra coins are skipped and the popup goes straight to the
             // next level.
             isCloseable = true;
@@ -514,13 +514,13 @@ public class Clear2PopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
         }
 
         Scene.Lock();
-        DWATTHelper.logEvent("RewardAds", new object[] { "ClearPopup", "Impression" });
+        DWATTHelper.logEvent("RewardAds", "ClearPopup", "Impression");
         RewardVideoAd.ShowVideo(result =>
         {
             Scene.Unlock();
             if (result)
             {
-                DWATTHelper.logEvent("RewardAds", new object[] { "ClearPopup", "Receive" });
+                DWATTHelper.logEvent("RewardAds", "ClearPopup", "Receive");
                 // Only a watched video pays the 25 bonus coins; a cancel moves on without paying.
                 PriveLio.Wallet.Gain("coin", 25, "ClearPopup");
                 PriveLio.Wallet.Save();
@@ -529,7 +529,7 @@ public class Clear2PopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
             }
             else
             {
-                DWATTHelper.logEvent("RewardAds", new object[] { "ClearPopup", "Cancel" });
+                DWATTHelper.logEvent("RewardAds", "ClearPopup", "Cancel");
                 isCloseable = true;
                 OnClickNext();
             }

@@ -362,7 +362,7 @@ public class ClearPopupHandler : MonoBehaviour, IPopupWnd
         {
             if(!DataContainer<Data.Root>.Data.userdata.record.isOpendReview)
             {                
-                Scene.ShowPopup("HavingFunPopup", closeParam: null);
+                Scene.ShowPopup("HavingFunPopup");
             }
         }
         

@@ -122,7 +122,7 @@ public class FreeCoinsPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
                 // from (0,0) to (4,6) it is (0,3).
                 path[1] = new Vector3((path[0].x + path[2].x) / 2.0f - 2.0f, (path[0].y + path[2].y) / 2.0f, path[0].z);
                 var tweenParms = new Holoville.HOTween.TweenParms()
-                    .Prop("position", new Holoville.HOTween.Plugins.PlugVector3Path(path, Holoville.HOTween.PathType.CatmullRom))
+                    .Prop("position", new Holoville.HOTween.Plugins.PlugVector3Path(path, Holoville.HOTween.PathType.Curved))
                     .OnComplete(() =>
                     {
 						

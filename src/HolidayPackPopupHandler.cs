@@ -107,7 +107,7 @@ public class HolidayPackPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
                 path[2] = topItemIcon.transform.position;
                 path[1] = new Vector3((path[0].x + path[2].x) / 2.0f - 2.0f, (path[0].y + path[2].y) / 2.0f, path[0].z);
                 var tweenParms = new Holoville.HOTween.TweenParms()
-                    .Prop("position", new Holoville.HOTween.Plugins.PlugVector3Path(path, Holoville.HOTween.PathType.CatmullRom))
+                    .Prop("position", new Holoville.HOTween.Plugins.PlugVector3Path(path, Holoville.HOTween.PathType.Curved))
                     .OnComplete(() =>
                     {
 
@@ -149,11 +149,11 @@ public class HolidayPackPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
 		PriveLio.ShopItem item = Context.UncleBill.GetShopItemByID("holidaypack");
 
 		Scene.Lock("Loading");
-		StoreService.ProcessBuyItem(item, (succese)=>
+		StoreService.ProcessBuyItem(item, (success)=>
 		{
 			Scene.Unlock();
 
-			if(succese)
+			if(success)
 			{
 				// Read but not used further here.
 				int autoCount = Wallet.GetItemCount(item.rewards[0].itemId);
@@ -166,8 +166,8 @@ public class HolidayPackPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
 				{
 					// currentLevel is zero-based, hence +1; with no current level the last level
 					// number is used.
-					int n = DataContainer<Root>.Data.currentLevel != null ? DataContainer<Root>.Data.currentLevel.levelNumber + 1 : Director.GetLastLevelNumber();
-					DWATTHelper.logEvent("FirstBuyIAP", string.Format("Level_{0}", n), "holidaypack");
+					int stage = DataContainer<Root>.Data.currentLevel != null ? DataContainer<Root>.Data.currentLevel.levelNumber + 1 : Director.GetLastLevelNumber();
+					DWATTHelper.logEvent("FirstBuyIAP", string.Format("Level_{0}", stage), "holidaypack");
 					// The first-purchase event is logged only once across all purchases.
 					DataContainer<Root>.Data.userdata.record.isFirstBuyIAP = false;
 				}

@@ -426,9 +426,9 @@ public class LuckySpinPopupHandler : MonoBehaviour, IPopupWnd
 
         // Throws FormatException if the saved string can't be parsed. The format written in
         // SetSpinTime is yyyy/MM/dd HH:mm:ss.
-        TimeSpan timeSpawn = (DateTime.Parse(RewardTime) - DateTime.Now);    //타이머 진행 시간
+        TimeSpan remain = (DateTime.Parse(RewardTime) - DateTime.Now);    //타이머 진행 시간
 
-        if(timeSpawn.TotalSeconds > 0d)
+        if(remain.TotalSeconds > 0d)
         {
             return false;
         }

@@ -18,7 +18,7 @@ namespace Holoville.HOTween
 {
 	public enum EaseType { Linear, EaseInSine, EaseOutQuad, EaseInOutQuad, EaseOutExpo, EaseOutBack, EaseOutElastic }
 	public enum LoopType { Restart, Yoyo }
-	public enum PathType { Linear, Curved, CatmullRom }
+	public enum PathType { Linear, Curved }
 
 	public interface IHOTweenComponent { }
 
