@@ -26,7 +26,7 @@ public class AlertPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
 
 	public void OnEnterPopup(object param)
 	{
-		BMSoundHelper.Play("popup_in", false, 1f);
+		BMSoundHelper.Play("popup_in");
 	}
 
 	/// <summary>
@@ -34,18 +34,18 @@ public class AlertPopupHandler : MonoBehaviour, IPopupWnd, IHandlerBase
 	/// </summary>
 	public void OnLeavePopup()
 	{
-		BMSoundHelper.Play("popup_out", false, 1f);
+		BMSoundHelper.Play("popup_out");
 	}
 	#endregion
 
 	#region Event
 	private void OnClickClose() {
-		BMSoundHelper.Play("common_button", false, 1f);
+		BMSoundHelper.Play("common_button");
 		Scene.ClosePopup("AlertPopup", null);
     }
 
 	private void OnClickOk() {
-        BMSoundHelper.Play("common_button", false, 1f);
+        BMSoundHelper.Play("common_button");
         Scene.ClosePopup("AlertPopup", null);
     }
 

@@ -28,8 +28,6 @@ public static class BunnyPopAlarm
         if (!DataContainer<Root>.Data.userdata.record.notice)
             return;
 
-        TimeSpan timeSpan = DateTime.Now.TimeOfDay;
-
         string title = "Bubble Pop";
         string[] bodys = new string[]
         {
@@ -84,13 +82,13 @@ public static class BunnyPopAlarm
         if (!DataContainer<Root>.Data.userdata.record.notice)
             return;
 
-        string key = PlayerPrefs.GetString("SPIN_REWARD_TIME", "NONE");
-        if (key.Equals("NONE"))
+        string spinRewardTime = PlayerPrefs.GetString("SPIN_REWARD_TIME", "NONE");
+        if (spinRewardTime.Equals("NONE"))
             return;
 
         // The stored value is the time the spin becomes available again, so it is used directly as
         // the fire time.
-        DateTime tryReward_dt = DateTime.Parse(key);
+        DateTime tryReward_dt = DateTime.Parse(spinRewardTime);
 
         string title = "Bubble Pop";
         string body = "⚡Spin to Win⚡ Your 'Lucky Spin' is ready!";
@@ -174,7 +172,7 @@ public static class BunnyPopAlarm
     private static DateTime GetFireTickAfterDays(int days)
     {
         DateTime time = DateTime.Now;
-        time = time.AddDays((double)days);
+        time = time.AddDays(days);
         // Keeps the date and moves the time to DAILY_ALARM_HOUR, so every daily reminder fires at
         // 19:00:00 local time.
         return new DateTime(time.Year, time.Month, time.Day, DAILY_ALARM_HOUR, 0, 0);

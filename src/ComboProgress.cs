@@ -41,15 +41,15 @@ public class ComboProgress : MonoBehaviour {
 
 
 		if (popCombo >= comboCount) {
-			BMSoundHelper.Play("16_charging Booster max", false, 1f);
+			BMSoundHelper.Play("16_charging Booster max");
 			gaugeFull.SetActive(true);
 		} else {
-			BMSoundHelper.Play("54_common fill", false, 1f);
+			BMSoundHelper.Play("54_common fill");
 		}
 
 		// The line moves from y -0.65 (empty) to 0.65 (full); e.g. 3 of 6 gives ratio 0.5 and y
 		// 0.0. The ratio is capped at 1 so extra combos never overshoot.
-		float fRatio = Mathf.Min(1, (float)popCombo / (float)comboCount);
+		float fRatio = Mathf.Min(1, (float)popCombo / comboCount);
 		float toPosY = -0.65f + (1.3f * fRatio);
 
 		if (fRatio >= 1) {

@@ -33,9 +33,9 @@ public class ContinuePopupHandler : MonoBehaviour, IPopupWnd
 
         // param must be a boxed int; the watch-ad option is offered only when it is 0 and a video
         // can be shown.
-        int storeParam = (int)param;
+        int tryCount = (int)param;
         SetText();
-        if (storeParam == 0 && RewardVideoAd.IsPossibleToShowVideo() )
+        if (tryCount == 0 && RewardVideoAd.IsPossibleToShowVideo() )
         {
             watchAndPlay.SetActive(true);
 

@@ -41,12 +41,12 @@ public class Coordinate
 
         if (point.y % 2 == 0)
         {
-            point.x = (int)Mathf.Round(((position.x) / sizeX) + (float)width / 2.0f - 0.5f);
+            point.x = (int)Mathf.Round(((position.x) / sizeX) + width / 2.0f - 0.5f);
         }
         else 
         {
             // Odd rows remove the half-cell shift before rounding, mirroring PuzzleToWorld.
-            point.x = (int)Mathf.Round((position.x - sizeX/2.0f) / sizeX + (float)width / 2.0f - 0.5f);
+            point.x = (int)Mathf.Round((position.x - sizeX/2.0f) / sizeX + width / 2.0f - 0.5f);
         }
         return point;
     }
@@ -65,11 +65,11 @@ public class Coordinate
         {
             // Centres the grid on x = 0: with width 11, column 5 lands at x = 0 and column 0 at x
             // = -5.
-            pos.x = ((float)x - (float)width/2.0f + 0.5f) * sizeX;
+            pos.x = (x - width/2.0f + 0.5f) * sizeX;
         }
         else
         {
-            pos.x = ((float)x - (float)width/2.0f + 0.5f) * sizeX + sizeX/2.0f;
+            pos.x = (x - width/2.0f + 0.5f) * sizeX + sizeX/2.0f;
         }
 
         pos.z = 0;

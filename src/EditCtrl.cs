@@ -223,10 +223,10 @@ public class EditCtrl : MonoBehaviour
                 }
             }
 
-            var neighborPoint = Coordinate.PuzzleToWorld(point.x, point.y);
-            neighborPoint.z = 0;
+            var worldPoint = Coordinate.PuzzleToWorld(point.x, point.y);
+            worldPoint.z = 0;
             var bubbleHandler = BMPool.GetItem<BubbleHandler>("Bubble", board.transform);
-            bubbleHandler.transform.localPosition = neighborPoint;
+            bubbleHandler.transform.localPosition = worldPoint;
             bubbleHandler.transform.localScale = Vector3.one * Coordinate.sizeX;
 
             grid[point.x, point.y] = bubbleHandler;

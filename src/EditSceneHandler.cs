@@ -467,8 +467,8 @@ public class EditSceneHandler : MonoBehaviour, IGameScene, IHandlerBase
         bool isOk = true;
 
         int babyCount = 0;
-        int woldCount = 0;
-        int carotCount = 0;
+        int wolfCount = 0;
+        int carrotCount = 0;
 
         List<int> colors = new List<int>();
 
@@ -478,10 +478,10 @@ public class EditSceneHandler : MonoBehaviour, IGameScene, IHandlerBase
                 babyCount++;
 
             if (saveLevel.bubbles[i].t == 1100)
-                woldCount++;
+                wolfCount++;
 
             if (saveLevel.bubbles[i].t == 1200)
-                carotCount++;
+                carrotCount++;
 
             if (saveLevel.bubbles[i].t == 0 && saveLevel.bubbles[i].c != 99)
             {
@@ -551,17 +551,17 @@ public class EditSceneHandler : MonoBehaviour, IGameScene, IHandlerBase
             isOk = false;
         }
 
-        if (woldCount > 0)
+        if (wolfCount > 0)
         {
-            PriveLio.Platform.SystemAlert("모든 버블 터트리기", string.Format("{0}개의 늑대가 존재한다.", woldCount), "확인", null, ok => {
+            PriveLio.Platform.SystemAlert("모든 버블 터트리기", string.Format("{0}개의 늑대가 존재한다.", wolfCount), "확인", null, ok => {
                 return;
             });
             isOk = false;
         }
 
-        if (carotCount > 0)
+        if (carrotCount > 0)
         {
-            PriveLio.Platform.SystemAlert("모든 버블 터트리기", string.Format("{0}개의 당근이 존재한다.", carotCount), "확인", null, ok => {
+            PriveLio.Platform.SystemAlert("모든 버블 터트리기", string.Format("{0}개의 당근이 존재한다.", carrotCount), "확인", null, ok => {
                 return;
             });
             isOk = false;

@@ -150,14 +150,14 @@ public class JellyButtonTween : tk2dUIBaseItemControl
         isTweeningUp = forUp;
         Vector3 targetScale = Vector3.zero;
    
-        float val1 = isDownScale ? onDownScale : onUpScale ;
+        float pressScale = isDownScale ? onDownScale : onUpScale ;
         // Press scale is the rest scale times onDownScale or onUpScale, e.g. 0.9 shrinks the
         // button by 10%.
-        targetScale = (forUp) ? targetUpScale : (targetUpScale * (val1));
+        targetScale = (forUp) ? targetUpScale : (targetUpScale * (pressScale));
 
         TweenParms tp = new TweenParms().Id(TWEEN_KEY + gameObject.name)
             .Ease(EaseType.EaseOutElastic,1.2f,0.15f)
-            .OnComplete(OnCompleteTween); ;
+            .OnComplete(OnCompleteTween);
         switch (mode)
         {
             case TWEEN_MODE.FENCY:

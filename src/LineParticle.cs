@@ -63,7 +63,7 @@ public class LineParticle : MonoBehaviour
 
         // Staggers the particles by 0.1 s per index. The delay applies on every restart, not only
         // the first.
-        float delayTime = (float)index * 0.1f;
+        float delayTime = index * 0.1f;
         float rnTime = UnityEngine.Random.Range(0.4f, 0.6f);
 
         // Restarting on completion gives an endless loop; StopTween kills it through the

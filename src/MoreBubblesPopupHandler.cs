@@ -48,13 +48,13 @@ public class MoreBubblesPopupHandler : MonoBehaviour, IPopupWnd
 				// At 75 coins or fewer after leaving the store, free coins are offered.
 				if(count <= 75)
 				{
-					Scene.ShowPopup("FreeCoinsPopup", null, null);
+					Scene.ShowPopup("FreeCoinsPopup");
                 }
 			});
 		}
 		else // 결제
 		{
-            Wallet.Use("coin", itemPrice, null);
+            Wallet.Use("coin", itemPrice);
 
             // true tells the caller the purchase went through. Closing with false means it was
             // declined.
@@ -74,7 +74,7 @@ public class MoreBubblesPopupHandler : MonoBehaviour, IPopupWnd
 
 			if (count <= 75)
 			{
-                Scene.ShowPopup("FreeCoinsPopup", null, null);
+                Scene.ShowPopup("FreeCoinsPopup");
             }
 		});
 	}

@@ -108,9 +108,9 @@ public static class RewardVideoAd
 
     private static void SetRewardDate()
     {
-        string key = PlayerPrefs.GetString(rewardDateKey, "NONE");
+        string rewardDate = PlayerPrefs.GetString(rewardDateKey, "NONE");
 
-        if (key == "NONE")
+        if (rewardDate == "NONE")
         {
             PlayerPrefs.SetInt(rewardCountKey, 0);
             PlayerPrefs.SetString(rewardDateKey, DateTime.Now.ToString("yyyy/MM/dd 00:00:00"));
@@ -120,7 +120,7 @@ public static class RewardVideoAd
         else
         {
             DateTime currentDt = DateTime.Parse(DateTime.Now.ToString("yyyy/MM/dd 00:00:00"));
-            DateTime rewardDt = DateTime.Parse(key);
+            DateTime rewardDt = DateTime.Parse(rewardDate);
 
             TimeSpan timeSpan = currentDt - rewardDt;
 
@@ -136,7 +136,7 @@ public static class RewardVideoAd
         }
     }
 
-    public static bool IsShowRewardAdAlaertPopup()
+    public static bool IsShowRewardAdAlertPopup()
     {
         bool state = false;
         // 0 means the alert popup has not been shown yet; once set to 1 it stays shown.

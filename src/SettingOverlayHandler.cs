@@ -265,7 +265,7 @@ public class SettingOverlayHandler : MonoBehaviour, IUIOverlay, IHandlerBase {
             // After the store closes, 75 coins or fewer opens the free coins popup.
             if (coinCount <= 75)
             {
-                Scene.ShowPopup("FreeCoinsPopup", null, null);
+                Scene.ShowPopup("FreeCoinsPopup");
             }
         });
     }

@@ -33,14 +33,14 @@ public class TextMeshEx : MonoBehaviour
 
     private IEnumerator CoIncreaseNumberWithAnimation(TextMeshPro tm, int goal, float duration)
     {
-        int targetNumber = TrimToNumber(tm);
-        int interval = Mathf.Abs(goal - targetNumber);
+        int currentNumber = TrimToNumber(tm);
+        int interval = Mathf.Abs(goal - currentNumber);
 
         float time = 0f;
         int step = 0;
-        int addNumber = goal > targetNumber ? 1 : -1;
+        int addNumber = goal > currentNumber ? 1 : -1;
 
-        while (targetNumber != goal)
+        while (currentNumber != goal)
         {
             // Spreads the changes evenly: going from 100 to 110 in 0.5 s means one step about
             // every 0.05 s. At most one step per frame, so large gaps run longer than duration.
@@ -50,9 +50,9 @@ public class TextMeshEx : MonoBehaviour
                 yield return null;
             }
 
-            targetNumber += addNumber;
+            currentNumber += addNumber;
             // "N0" adds group separators, which TrimToNumber later strips back out.
-            tm.text = targetNumber.ToString("N0");
+            tm.text = currentNumber.ToString("N0");
 
             step++;
         }
